@@ -1,0 +1,139 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Threading;
+
+using System.Windows.Controls;
+
+using UILibrary;
+
+namespace DDO
+{
+    public partial class MainWindow : Window
+    {
+        private sealed partial class cz
+        {
+            internal void OnMapChecked(object sender, RoutedEventArgs args)
+            {
+                try
+                {
+                    rw.ry.rv.sa.rk.m_MapType = mapName;
+                    ArrayList parentIds = new ArrayList();
+                    int activeLayerId = PhotoshopCustomFunctions.GetActiveLayerID();
+                    int itemIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(activeLayerId);
+                    string layerName = PhotoshopCustomFunctions.GetNameByItemID(activeLayerId);
+                    bool isSectionStart = PhotoshopCustomFunctions.GetLayerType(itemIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionStart";
+                    int parentId = PhotoshopCustomFunctions.GetParentIDFromID(activeLayerId, isSectionStart);
+                    // Walks up the group hierarchy until the lookup returns the same ID or -1,
+                    // collecting each parent ID.
+                    while (parentId != activeLayerId && parentId != -1)
+                    {
+                        parentIds.Add(parentId);
+                        int currentId = parentId;
+                        int currentIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(parentId);
+                        parentId = PhotoshopCustomFunctions.GetParentIDFromID(currentId, PhotoshopCustomFunctions.GetLayerType(currentIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionStart");
+                    }
+
+                    // Opening the copy changes the active document, so the layer ID, index and
+                    // name are read from the previous document before this call.
+                    EvvezoPSWrapper.App.Open(rw.fileCopy);
+                    parentIds.Reverse();
+
+                    try
+                    {
+                        dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
+                        dynamic reference = EvvezoPSWrapper.GetActionReference();
+                        reference.PutName((int)EvvezoPSWrapper.App.StringIDToTypeID("layer"), layerName);
+                        descriptor.PutReference((int)EvvezoPSWrapper.App.StringIDToTypeID("null"), reference);
+                        descriptor.PutBoolean((int)EvvezoPSWrapper.App.CharIDToTypeID("MkVs"), false);
+                        EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), descriptor, 3);
+                    }
+                    catch (COMException)
+                    {
+                    }
+
+                    rw.ry.rv.sa.rk.PopulateUI();
+                }
+                catch (COMException)
+                {
+                    return;
+                }
+
+                try
+                {
+                    if (Properties.Settings.Default.ColorPaintLayer != null)
+                    {
+                        CommonFunctions.RunInvisibleJSXInstruction("funcLib/BaseFunctions.jsx", "SwitchColorPaintChannel('" + Properties.Settings.Default.ColorPaintLayer + "');", true, false, false, "Preparing...", 30);
+                    }
+                }
+                catch
+                {
+                }
+            }
+        }
+
+        private sealed class da
+        {
+            public string fileCopy;
+            public cw ry;
+
+            internal void rz()
+            {
+                try
+                {
+                    cz handler = new cz();
+                    handler.rw = this;
+                    handler.mapName = Path.GetFileNameWithoutExtension(ry.file);
+                    // For "Rock[Normal].psd" this yields "Normal". Without "[" the whole name is
+                    // kept; without "]" Substring throws an ArgumentOutOfRangeException, which the
+                    // COMException handler does not catch.
+                    handler.mapName = handler.mapName.Substring(handler.mapName.LastIndexOf("[") + 1);
+                    handler.mapName = handler.mapName.Substring(0, handler.mapName.LastIndexOf("]"));
+                    RadioButton mapButton = ry.rv.sa.rk.CreateMapRadioButton(handler.mapName);
+                    if (Path.GetFileName(ry.file) == ry.rv.sa.documentName)
+                    {
+                        ry.rv.sa.rk.m_MapType = handler.mapName;
+                        mapButton.IsChecked = true;
+                    }
+                    // The handler is attached only after IsChecked is set, so pre-checking the
+                    // current document's button does not run OnMapChecked and reopen the file.
+                    mapButton.Checked += handler.OnMapChecked;
+                    // Inserting at mapIndex and then removing the next child replaces the button
+                    // already at that slot instead of adding a new one.
+                    ry.rv.sa.rk.MapComponents.Children.Insert(ry.rv.mapIndex, mapButton);
+                    if (ry.rv.sa.rk.MapComponents.Children.Count > ry.rv.mapIndex + 1)
+                    {
+                        ry.rv.sa.rk.MapComponents.Children.RemoveAt(ry.rv.mapIndex + 1);
+                    }
+                }
+                catch (COMException)
+                {
+                }
+            }
+        }
+
+        private sealed class db
+        {
+            public int mapIndex;
+            public cr sa;
+
+            internal void sb()
+            {
+                // Removes from the end until only the first mapIndex children remain.
+                while (sa.rk.MapComponents.Children.Count > mapIndex)
+                {
+                    sa.rk.MapComponents.Children.RemoveAt(sa.rk.MapComponents.Children.Count - 1);
+                }
+            }
+        }
+
+        private sealed partial class dd
+        {
+            public int index;
+            public string activeLayerName;
+            public MainWindow td;
+        }
+    }
+}

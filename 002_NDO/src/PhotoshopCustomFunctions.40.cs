@@ -1,0 +1,43 @@
+using UILibrary;
+
+namespace NDO
+{
+    public class PhotoshopCustomFunctions
+    { 
+        private static dynamic App
+        {
+            get {                                               
+                return EvvezoPSWrapper.App;
+            }
+        }
+
+
+        public static dynamic DuplicateToNewDocument(string _document, string _name, bool _merged)
+        {
+            //Photoshop Duplicate From SO: http://stackoverflow.com/questions/16735119/photoshop-duplicate-layers-to-new-image-in-c-sharp-script
+            try
+            {                               
+                dynamic toRef = EvvezoPSWrapper.GetActionDescriptor();
+                dynamic fromRef = EvvezoPSWrapper.GetActionReference();
+
+                fromRef.PutEnumerated((int)App.StringIDToTypeID("document"),
+                    (int)App.StringIDToTypeID("ordinal"),
+                    (int)App.StringIDToTypeID(_document));
+                // The "null" key holds the reference to the document the duplicate action acts on.
+                toRef.PutReference((int)App.StringIDToTypeID("null"), fromRef);
+                toRef.PutString((int)App.StringIDToTypeID("name"), _name);
+                // True makes the copy a single flattened layer.
+                toRef.PutBoolean((int)App.StringIDToTypeID("merged"), _merged);
+
+                App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), toRef, 3);
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+            }
+            // After a COMException nothing was duplicated, so this returns whichever document is
+            // already active.
+            return App.ActiveDocument;
+
+        }
+    }
+}

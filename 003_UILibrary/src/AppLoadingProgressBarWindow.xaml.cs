@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+
+namespace UILibrary
+{
+    /// <summary>
+    /// AppLoadingProgressBarWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class AppLoadingProgressBarWindow : Window
+    {
+        public AppLoadingProgressBarWindow()
+        {
+            // Loads the XAML and sets pbStatus; touch pbStatus only after this.
+            InitializeComponent();
+        }
+    }
+}

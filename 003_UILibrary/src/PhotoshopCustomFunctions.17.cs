@@ -1,0 +1,64 @@
+using System.Runtime.InteropServices;
+using System.Web.Script.Serialization;
+using System.Web;
+
+
+namespace UILibrary
+{
+    public class PhotoshopCustomFunctions
+    {
+        public static bool DeleteLayersByName(string[] layerNames)
+        {
+            dynamic d = EvvezoPSWrapper.App;
+
+            dynamic desc1 = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
+
+            // Every name goes into one reference, so all named layers are removed by a single
+            // delete action.
+            for (int i = 0; i < layerNames.Length; i++)
+            {
+                reference.PutName((int)d.CharIDToTypeID("Lyr "), layerNames[i]);
+            }
+
+            desc1.PutReference((int)d.CharIDToTypeID("null"), reference);
+            desc1.PutBoolean((int)d.CharIDToTypeID("MkVs"), false);
+
+            // Only a COMException gives false; any other exception reaches the caller.
+            try
+            {
+                d.ExecuteAction((int)d.StringIDToTypeID("delete"), desc1, 3);
+
+                return true;
+            }
+
+            catch (COMException)
+            {
+                return false;
+            }
+        }
+
+        public static dynamic AddLayer()
+        {
+            dynamic desc = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
+
+            reference.PutClass((int)EvvezoPSWrapper.App.StringIDToTypeID("layer"));
+
+            desc.PutReference((int)EvvezoPSWrapper.App.StringIDToTypeID("null"), reference);
+
+            try
+            {
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc, 3);
+            }
+
+            catch (COMException)
+            {
+            }
+
+            // If the make action fails, no new layer exists, so this returns whichever layer was
+            // already active.
+            return EvvezoPSWrapper.App.ActiveDocument.ActiveLayer;
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Runtime.InteropServices;
+using Photoshop;
+using Evvezo;
+
+namespace UILibrary
+{
+    /// <summary>
+    /// A collection of custom function wrappers built on Photoshop's action API.
+    /// </summary>
+    public class PhotoshopCustomFunctions
+    {
+        /// <summary>
+        /// Custom function for duplicating Layers using Photoshop's internal functions.
+        /// </summary>
+        /// <param name="name">Name of the duplicated layer.</param>
+        /// <param name="version">Version value stored with the duplicate action.</param>
+        /// <returns>The active layer of the active document after duplicating.</returns>
+        public static dynamic Duplicate(string name, int version)
+        {
+            dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
+            dynamic reference = EvvezoPSWrapper.GetActionReference();
+
+            // The ordinal/targetEnum pair targets the currently active layer, so the active layer
+            // at call time is the one copied.
+            reference.PutEnumerated((int)EvvezoPSWrapper.App.StringIDToTypeID("layer"),
+                       (int)EvvezoPSWrapper.App.StringIDToTypeID("ordinal"),
+                       (int)EvvezoPSWrapper.App.StringIDToTypeID("targetEnum"));
+            // The "null" key carries the action's target reference.
+            descriptor.PutReference((int)EvvezoPSWrapper.App.StringIDToTypeID("null"),
+                       reference);
+            descriptor.PutString((int)EvvezoPSWrapper.App.StringIDToTypeID("name"),
+                       name);
+            descriptor.PutInteger((int)EvvezoPSWrapper.App.StringIDToTypeID("version"),
+                       version);
+
+            // Only COM errors are swallowed, so a failed copy returns normally and the caller
+            // cannot tell it apart from success. Any other exception still propagates.
+            try
+            {
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("duplicate"),
+                        descriptor, (int)PsDialogModes.psDisplayNoDialogs);
+            }
+            catch (COMException)
+            {
+            }
+
+            // If the duplicate failed, this is whichever layer was active before the call.
+            return EvvezoPSWrapper.App.ActiveDocument.ActiveLayer;
+        }
+    }
+}
