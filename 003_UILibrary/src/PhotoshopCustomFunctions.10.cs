@@ -1,10 +1,8 @@
 using System.Linq;
 using System.Xml.Serialization;
 using System.Windows;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Windows.Controls;
 using System.Web.Configuration;
-using ICSharpCode.SharpZipLib.Core;
 using System.Web.Script.Serialization;
 using System.Web;
 using System.Runtime.InteropServices;
@@ -18,7 +16,7 @@ namespace UILibrary
     /// Some functions - don't, since we're unable to use the specific functions with the add-in architecture, and have to manually code the workarounds.  
     /// I put those functions related to these issues in this class for clarity and organization.
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// Selects all the layers.  Returns true if execution was successful. Returns false otherwise.

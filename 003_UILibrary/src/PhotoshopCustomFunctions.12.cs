@@ -1,6 +1,6 @@
 using System;
 
-using SDK = EvvezoPSWrapper;
+using SDK = UILibrary.EvvezoPSWrapper;
 
 namespace UILibrary
 {

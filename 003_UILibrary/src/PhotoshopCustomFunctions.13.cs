@@ -49,7 +49,8 @@ namespace UILibrary
                 if ((int)PathItems[i].Kind != pathKind) { return i - 1; }
                 i++;
             }
-            return -1;
+            // Every path has that kind, so the run ends with the last one.
+            return i - 1;
         }
 
         #endregion

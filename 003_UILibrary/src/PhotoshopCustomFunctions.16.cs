@@ -1,6 +1,6 @@
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// Returns false instead of throwing when the request fails, such as when the selected

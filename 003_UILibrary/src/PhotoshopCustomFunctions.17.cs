@@ -5,7 +5,7 @@ using System.Web;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static bool DeleteLayersByName(string[] layerNames)
         {

@@ -2,13 +2,9 @@ using System.Web;
 
 using System.Runtime.InteropServices;
 
-using QUIXELPHOTOSHOPWRAPPERLib;
-using UILibrary.DataModel;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Forms;
-using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Encryption;
 
 namespace UILibrary
 {

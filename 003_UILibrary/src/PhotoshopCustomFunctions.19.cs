@@ -1,14 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
-using Photoshop;
-using Evvezo;
 
 namespace UILibrary
 {
     /// <summary>
     /// A collection of custom function wrappers built on Photoshop's action API.
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// Custom function for duplicating Layers using Photoshop's internal functions.
@@ -39,7 +37,7 @@ namespace UILibrary
             try
             {
                 EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("duplicate"),
-                        descriptor, (int)PsDialogModes.psDisplayNoDialogs);
+                        descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException)
             {

@@ -1,19 +1,18 @@
-using Photoshop;
 
 namespace UILibrary
 {
-	public class PhotoshopCustomFunctions
+	public partial class PhotoshopCustomFunctions
 	{
 		public static string BlendModeEnumToStringID(dynamic blendMode)
 		{
 			try
 			{
-				if ((int)blendMode == (int)PsBlendMode.psNormal) return "normal";
-				if ((int)blendMode == (int)PsBlendMode.psOverlay) return "overlay";
-				if ((int)blendMode == (int)PsBlendMode.psSoftLight) return "softLight";
-				if ((int)blendMode == (int)PsBlendMode.psHardLight) return "hardLight";
-				if ((int)blendMode == (int)PsBlendMode.psVividLight) return "vividLight";
-				if ((int)blendMode == (int)PsBlendMode.psLinearLight) return "linearLight";
+				if ((int)blendMode == (int)EPsBlendMode.psNormalBlend) return "normal";
+				if ((int)blendMode == (int)EPsBlendMode.psOverlay) return "overlay";
+				if ((int)blendMode == (int)EPsBlendMode.psSoftLight) return "softLight";
+				if ((int)blendMode == (int)EPsBlendMode.psHardLight) return "hardLight";
+				if ((int)blendMode == (int)EPsBlendMode.psVividLight) return "vividLight";
+				if ((int)blendMode == (int)EPsBlendMode.psLinearLight) return "linearLight";
 
 
 				// Modes with no mapping above fall back to normal.

@@ -1,7 +1,4 @@
-using PhotoshopFile;
 using System;
-using Logger = EvvezoLogger.EvvezoLogger;
-using LayerSystem;
 using System.Runtime.InteropServices;
 using System.Windows;
 
@@ -31,11 +28,11 @@ namespace UILibrary
             ret.PutReference(EvvezoPSWrapper.App.StringIDToTypeID("channel"), idByID3);
             ret.PutInteger(EvvezoPSWrapper.App.StringIDToTypeID("srcBlackMin"), srcBlackMin);
             ret.PutInteger(EvvezoPSWrapper.App.StringIDToTypeID("srcBlackMax"), srcBlackMax);
-            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("SrcW"), srcBlackMax);
-            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Srcm"), srcBlackMax);
-            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("DstB"), srcBlackMin);
-            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Dstl"), srcBlackMin);
-            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("DstW"), srcBlackMax);
+            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("SrcW"), srcWhiteMin);
+            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Srcm"), srcWhiteMax);
+            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("DstB"), destBlackMin);
+            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Dstl"), destBlackMax);
+            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("DstW"), destWhiteMin);
             ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Dstt"), srcBlackMax);
             // The range is wrapped in a list because "blendRange" holds a list of per-channel
             // entries.

@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// Applies one pair of black and white thresholds to both the source and destination blend
@@ -23,7 +23,7 @@ namespace UILibrary
             dynamic ref10 = EvvezoPSWrapper.GetActionReference(); // ActionReference
             // The channel name becomes a string ID, so it must be a channel ID the editor
             // recognises.
-            ref10.PutEnumerated(EvvezoPSWrapper.App.StringIDToTypeID("channel"), EvvezoPSWrapper.App.StringIDToTypeID("ordinal"), EvvezoPSWrapper.App.StringIDToTypeID(channel));
+            ref10.PutEnumerated(EvvezoPSWrapper.App.StringIDToTypeID("channel"), EvvezoPSWrapper.App.StringIDToTypeID("channel"), EvvezoPSWrapper.App.StringIDToTypeID(channel));
             desc7.PutReference(EvvezoPSWrapper.App.StringIDToTypeID("channel"), ref10);
             desc7.PutInteger(EvvezoPSWrapper.App.StringIDToTypeID("srcBlackMin"), srcBlackMin);
             desc7.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Srcl"), srcBlackMin);

@@ -1,6 +1,6 @@
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static void GoStepByStep()
         {

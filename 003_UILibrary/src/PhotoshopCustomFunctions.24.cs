@@ -1,4 +1,3 @@
-using EvvezoActionDescriptorDotNetNamespace;
 
 namespace UILibrary { 
     public partial class PhotoshopCustomFunctions

@@ -4,7 +4,7 @@ using System.Security;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static bool SetZoom(string zoomStringID)
         {

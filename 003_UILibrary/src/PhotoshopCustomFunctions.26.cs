@@ -3,7 +3,7 @@ using Microsoft.Win32;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// Load Transparency

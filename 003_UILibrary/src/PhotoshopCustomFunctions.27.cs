@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 
 namespace UILibrary
 {
-	public class PhotoshopCustomFunctions
+	public partial class PhotoshopCustomFunctions
 	{
 		public static object SaveSelectionAsAlpha()
 		{

@@ -2,7 +2,7 @@ using System;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// which goes to CharIDToTypeID, so it must be a four-character code; false comes only from

@@ -1,9 +1,8 @@
 using System.Text;
 using System.Windows.Controls;
-using QPS = EvvezoPSWrapper;
+using QPS = UILibrary.EvvezoPSWrapper;
 using System.Runtime.InteropServices;
 using WPF = System.Windows;
-using US = UILibrary.Sampler;
 using SDIO = System.Drawing.Imaging;
 using SD = System.Drawing;
 

@@ -1,4 +1,3 @@
-using PhotoshopClassLibrary;
 using System.Windows;
 using System.Runtime.InteropServices;
 
@@ -36,7 +35,7 @@ namespace UILibrary
                 EvvezoPSWrapper.App.ExecuteAction(
                                 (int)EvvezoPSWrapper.App.StringIDToTypeID("disableLayerStyle"),
                                 currentDescriptor,
-                                (int)PSDialogModes.psDisplayNoDialogs
+                                (int)EPsDialogModes.psDisplayNoDialogs
                                 );
 
                 return true;
@@ -58,7 +57,7 @@ namespace UILibrary
                 EvvezoPSWrapper.App.ExecuteAction(
                                 (int)EvvezoPSWrapper.App.StringIDToTypeID("pasteEffects"),
                                 currentDescriptor,
-                                (int)PSDialogModes.psDisplayNoDialogs
+                                (int)EPsDialogModes.psDisplayNoDialogs
                                 );
 
                 return true;

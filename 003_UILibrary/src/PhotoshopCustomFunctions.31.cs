@@ -7,7 +7,7 @@ namespace UILibrary
     /// <summary>
     /// Class that contains methods that provide an additional way to accomplish the same tasks that Photoshop scripts already did
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// Method that 'hides' layer styling by shoving an Action Script in the mouth of Photoshop

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static bool SetOpacityOfLayer(double opacity, string layer)
         {

@@ -5,7 +5,7 @@ namespace UILibrary
     /// <summary>
     /// Photoshop specific custom functions that must be written in C# since they are unavailable via JScript and VBScript.
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// Pastes clipboard in place (Paste Into in Photoshop CC 2014.0).
@@ -25,7 +25,7 @@ namespace UILibrary
             {
                 // No dialogs are shown, so the paste never waits for input. Only a COMException
                 // becomes false; other exceptions still propagate.
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("paste"), desc3, (int)EvvezoPSWrapper.DialogMode.psDisplayNoDialogs);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("paste"), desc3, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException)
             {

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         #region public methods
         public static bool SelectContinuous(String layer)

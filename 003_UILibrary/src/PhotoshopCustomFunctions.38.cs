@@ -14,7 +14,7 @@ namespace UILibrary
                 descriptor.PutReference((int)EvvezoPSWrapper.App.StringIDToTypeID("null"), reference);
                 descriptor.PutString((int)EvvezoPSWrapper.App.StringIDToTypeID("name"), _name);
                 descriptor.PutBoolean((int)EvvezoPSWrapper.App.StringIDToTypeID("merged"), _merged);
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("duplicate"), descriptor, (int)Enums.ACTIONDIALOGSTATE.DISPLAY_NO_DIALOGS);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("duplicate"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (System.Runtime.InteropServices.COMException) { }
             // If the duplicate fails, this returns whichever document was already active, so

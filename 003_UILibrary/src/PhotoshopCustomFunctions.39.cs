@@ -4,7 +4,7 @@ using Microsoft.Win32;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static bool DuplicateLayerToNewDocument(string _layerName, string _documentName)
         {

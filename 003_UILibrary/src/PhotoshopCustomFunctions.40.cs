@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         //Calculations as in the PS wrapper but returning a bool for success
         public static bool CalculationsToSelection(string _channel, string _layer, string _document, string _channel1, string _layer1, string _document1)

@@ -6,7 +6,7 @@ using System.Windows.Threading;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static bool AddLayerMask()
         {

@@ -1,6 +1,6 @@
 namespace UILibrary
 {
-	public class PhotoshopCustomFunctions
+	public partial class PhotoshopCustomFunctions
 	{
         public static bool DeleteLayerMask()
         {
@@ -25,7 +25,7 @@ namespace UILibrary
             }
         }
 
-        public static int GetLayerReference()
+        public static object GetLayerReference()
         {
             dynamic actionReference = EvvezoPSWrapper.GetActionReference();
 

@@ -2,7 +2,7 @@ using System.Text;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static string GetActiveLayerName()
         {

@@ -1,9 +1,8 @@
-using Photoshop;
 using System.Windows.Forms;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static string GetDocumentFullNameByIndex(int index)
         {

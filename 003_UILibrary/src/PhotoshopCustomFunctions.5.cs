@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static Boolean SetSolidColor(double red, double green, double blue)
         {

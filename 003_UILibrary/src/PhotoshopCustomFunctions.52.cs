@@ -4,7 +4,7 @@ using System.Dynamic;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static double GetActiveDocumentHeight()
         {

@@ -1,9 +1,7 @@
 using System.Windows.Forms;
-using BridgeCoreWrapper;
 using System.Windows.Interop;
 using System.Media;
 using System.Collections.Concurrent;
-using ICSharpCode.SharpZipLib.Zip;
 
 namespace UILibrary
 {

@@ -7,7 +7,7 @@ using System.Windows;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
 
         public static int GetItemIndexOfActiveLayer()

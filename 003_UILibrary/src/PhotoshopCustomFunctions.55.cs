@@ -1,9 +1,8 @@
-using click2arkLib;
 using System.Windows;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static string GetNameByItemID(int _id)
         {

@@ -3,7 +3,7 @@ using System;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         public static bool DeleteLayerMask(bool apply)
         {

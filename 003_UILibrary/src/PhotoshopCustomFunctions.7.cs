@@ -10,7 +10,7 @@ namespace UILibrary
 		{
 			try
 			{
-				Array bounds = EvvezoPSWrapper.App.ActiveLayer.Bounds as Array;
+				Array bounds = EvvezoPSWrapper.App.ActiveDocument.ActiveLayer.Bounds as Array;
 				
 				double docWidth = EvvezoPSWrapper.App.ActiveDocument.Width;
 				double docHeight = EvvezoPSWrapper.App.ActiveDocument.Height;
@@ -78,7 +78,7 @@ namespace UILibrary
 
 			try
 			{
-				Array bounds = EvvezoPSWrapper.App.ActiveLayer.Bounds as Array;
+				Array bounds = EvvezoPSWrapper.App.ActiveDocument.ActiveLayer.Bounds as Array;
 
 				double docWidth = EvvezoPSWrapper.App.ActiveDocument.Width;
 				double docHeight = EvvezoPSWrapper.App.ActiveDocument.Height;

@@ -3,7 +3,7 @@ using System.Web.Script.Serialization;
 
 namespace UILibrary
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
         /// <summary>
         /// Returns the document's active layer as a COM object. If the make action fails, that is
