@@ -9,6 +9,11 @@ namespace UILibrary
     /// </summary>
     public partial class AppLoadingProgressBarWindow : Window
     {
+        /// <summary>
+        /// The window CommonFunctions.ShowProgress keeps open between 0 and 100 percent.
+        /// </summary>
+        internal static AppLoadingProgressBarWindow m_Shown;
+
         public AppLoadingProgressBarWindow()
         {
             // Loads the XAML and sets pbStatus; touch pbStatus only after this.

@@ -53,10 +53,10 @@ namespace UILibrary
         }
 
         /// <summary>
-        /// Runs an instruction in Photoshop and reports no failure. With waitUntilDone it keeps
-        /// trying until Photoshop takes the script (for example while Photoshop is starting, which
-        /// an empty instruction waits for); otherwise it returns at once and the script runs on its
-        /// own thread.
+        /// Runs an instruction in Photoshop and reports no failure (it is logged). With
+        /// waitUntilDone it first waits until Photoshop answers (for example while it starts, which
+        /// an empty instruction does nothing but wait for) and returns when the script is done;
+        /// otherwise it returns at once and the script runs on its own thread.
         /// </summary>
         public static void RunJSXInstructionPassive(string include, string instruction, bool waitUntilDone)
         {
@@ -66,26 +66,14 @@ namespace UILibrary
                 RunInBackground(script);
                 return;
             }
-            DateTime giveUp = DateTime.Now.AddSeconds(PhotoshopStartTimeoutSeconds);
-            while (true)
+            WaitForPhotoshop();
+            try
             {
-                try
-                {
-                    RunScript(script);
-                    return;
-                }
-                catch (Exception e)
-                {
-                    if (DateTime.Now > giveUp)
-                    {
-                        Log("Script not run: " + e.Message);
-                        return;
-                    }
-                    // A Photoshop that went away leaves a dead cached application; the next try
-                    // connects anew.
-                    EvvezoPSWrapper.m_App = null;
-                    Thread.Sleep(1000);
-                }
+                RunScript(script);
+            }
+            catch (Exception e)
+            {
+                Log("Script failed: " + e.Message);
             }
         }
 
@@ -133,6 +121,20 @@ namespace UILibrary
         }
 
         private const int PhotoshopStartTimeoutSeconds = 120;
+
+        /// <summary>
+        /// Waits, up to PhotoshopStartTimeoutSeconds, until Photoshop answers. A cached
+        /// application of a Photoshop that went away is dropped on the way, so the wait ends with a
+        /// connection to the new one.
+        /// </summary>
+        private static void WaitForPhotoshop()
+        {
+            DateTime giveUp = DateTime.Now.AddSeconds(PhotoshopStartTimeoutSeconds);
+            while (EvvezoPSWrapper.GetCurrentApplicationObject() == null && DateTime.Now < giveUp)
+            {
+                Thread.Sleep(1000);
+            }
+        }
 
         private static string BuildScript(string include, string instruction, bool addDocSuspendWrapper, bool disableFlags, string historyName)
         {

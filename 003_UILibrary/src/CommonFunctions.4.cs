@@ -154,11 +154,7 @@ namespace UILibrary
             }
 
             EvvezoPSWrapper.m_App = null;
-            DateTime giveUp = DateTime.Now.AddSeconds(PhotoshopStartTimeoutSeconds);
-            while (EvvezoPSWrapper.GetCurrentApplicationObject() == null && DateTime.Now < giveUp)
-            {
-                Thread.Sleep(1000);
-            }
+            WaitForPhotoshop();
 
             // The window may show up a little after Photoshop first answers.
             IntPtr photoshop = GetPhotoshop();

@@ -91,13 +91,13 @@ namespace UILibrary
         }
 
         /// <summary>
-        /// Sends the active document to the previewer as the map mapType, while the previewer is
-        /// visible. parallax tells a height map to be shown as parallax rather than as
-        /// displacement.
+        /// Sends the active document to the previewer as the map mapType, when the previewer is
+        /// visible and redraws on tweaks. parallax tells a height map to be shown as parallax
+        /// rather than as displacement.
         /// </summary>
         public static void UpdatePreviewerFromActiveDocument(string mapType, bool waitUntilDone = false, bool parallax = true)
         {
-            if (!Settings.Default.PreviewerIsVisible)
+            if (!(Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible))
             {
                 return;
             }

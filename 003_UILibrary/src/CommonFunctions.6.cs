@@ -11,11 +11,6 @@ namespace UILibrary
 {
     public static partial class CommonFunctions
     {
-        /// <summary>
-        /// The window ShowProgress keeps open between 0 and 100 percent.
-        /// </summary>
-        private static AppLoadingProgressBarWindow m_ProgressWindow;
-
         public static void Alert(string title, string message)
         {
             MessageBox.Show(message, title);
@@ -46,18 +41,18 @@ namespace UILibrary
                 {
                     if (percent >= 100)
                     {
-                        m_ProgressWindow?.Close();
-                        m_ProgressWindow = null;
+                        AppLoadingProgressBarWindow.m_Shown?.Close();
+                        AppLoadingProgressBarWindow.m_Shown = null;
                         return;
                     }
-                    if (m_ProgressWindow == null)
+                    if (AppLoadingProgressBarWindow.m_Shown == null)
                     {
-                        m_ProgressWindow = new AppLoadingProgressBarWindow();
-                        m_ProgressWindow.Show();
+                        AppLoadingProgressBarWindow.m_Shown = new AppLoadingProgressBarWindow();
+                        AppLoadingProgressBarWindow.m_Shown.Show();
                     }
-                    m_ProgressWindow.Title = message;
-                    m_ProgressWindow.Width = Math.Max(messageWidth, (message ?? "").Length) * 8 + 40;
-                    m_ProgressWindow.pbStatus.Value = percent;
+                    AppLoadingProgressBarWindow.m_Shown.Title = message;
+                    AppLoadingProgressBarWindow.m_Shown.Width = Math.Max(messageWidth, (message ?? "").Length) * 8 + 40;
+                    AppLoadingProgressBarWindow.m_Shown.pbStatus.Value = percent;
                 }));
                 if (application.Dispatcher.CheckAccess())
                 {

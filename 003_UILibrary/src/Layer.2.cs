@@ -49,14 +49,26 @@ namespace UILibrary
             }
         }
 
+        // The values a list row edits (opacity, density, intensity) are set locally; the handlers
+        // send them to Photoshop.
         public double LayerOpacity
         {
             get { return m_Opacity; }
+            set
+            {
+                m_Opacity = value;
+                OnPropertyChanged("LayerOpacity");
+            }
         }
 
         public double LayerFillOpacity
         {
             get { return m_FillOpacity; }
+            set
+            {
+                m_FillOpacity = value;
+                OnPropertyChanged("LayerFillOpacity");
+            }
         }
 
         public bool Visible
@@ -100,6 +112,11 @@ namespace UILibrary
         public int TexelDensityOffset
         {
             get { return m_TexelDensityOffset; }
+            set
+            {
+                m_TexelDensityOffset = value;
+                OnPropertyChanged("TexelDensityOffset");
+            }
         }
 
         public int Rotation
@@ -125,6 +142,11 @@ namespace UILibrary
         public double MaskIntensity
         {
             get { return m_MaskIntensity; }
+            set
+            {
+                m_MaskIntensity = value;
+                OnPropertyChanged("MaskIntensity");
+            }
         }
 
         public string MaskBlendMode
