@@ -78,15 +78,12 @@ namespace UILibrary
         }
 
         /// <summary>
-        /// Runs call from the script file as one history step named historyName.
+        /// Runs call from the script file as one history step named historyName, and returns when
+        /// it is done. showDebugger opens Photoshop's script debugger when the script fails.
         /// </summary>
-        public static void DoJavaScript(string file, string call, string historyName, bool waitTillComplete = true)
+        public static void DoJavaScript(string file, string call, string historyName, bool showDebugger = false)
         {
-            string script = BuildScript(file, call, true, false, historyName);
-            if (waitTillComplete)
-                RunScript(script);
-            else
-                RunInBackground(script);
+            RunScript(BuildScript(file, call, true, false, historyName), showDebugger);
         }
 
         /// <summary>
@@ -220,9 +217,10 @@ namespace UILibrary
             return call.Success ? call.Groups[1].Value : "Script";
         }
 
-        private static void RunScript(string script)
+        private static void RunScript(string script, bool showDebugger = false)
         {
-            EvvezoPSWrapper.App.DoJavaScript(script, null, null);
+            // Execution mode 1 never shows the debugger, 2 shows it when the script fails.
+            EvvezoPSWrapper.App.DoJavaScript(script, null, showDebugger ? 2 : 1);
         }
 
         /// <summary>
