@@ -36,10 +36,10 @@ namespace Photoshop
             if (modifier == "addToSelectionContinuous")
             {
                 int from = document.Items.IndexOf(document.ActiveLayer), to = document.Items.IndexOf(layer);
-                var range = document.Items.GetRange(System.Math.Min(from, to), System.Math.Abs(to - from) + 1).Where(item => item.Kind != Layer.GroupEnd);
-                foreach (var item in range.Except(document.Selected).ToList())
-                    document.Selected.Insert(0, item);
-                document.Selected.Remove(layer);
+                var range = document.Items.GetRange(System.Math.Min(from, to), System.Math.Abs(to - from) + 1).Where(item => item.Kind != Layer.GroupEnd && item != layer);
+                var selected = document.Selected.Except(range).Concat(range).Where(item => item != layer).ToList();
+                document.Selected.Clear();
+                document.Selected.AddRange(selected);
                 document.Selected.Add(layer);
             }
             else

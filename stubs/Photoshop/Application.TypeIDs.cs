@@ -21,7 +21,7 @@ namespace Photoshop
             ["zoomOut"] = "ZmOt", ["horizontal"] = "Hrzn", ["vertical"] = "Vrtc", ["pixelsUnit"] = "#Pxl",
             ["percentUnit"] = "#Prc", ["angleUnit"] = "#Ang", ["opacity"] = "Opct", ["visible"] = "Vsbl",
             ["mode"] = "Md  ", ["blendMode"] = "BlnM", ["using"] = "Usng", ["playbackOptions"] = "PbkO",
-            ["cachePrefs"] = "CchP", ["width"] = "Wdth", ["height"] = "Hght", ["resolution"] = "Rslt",
+            ["cachePrefs"] = "CchP", ["title"] = "Ttl ", ["width"] = "Wdth", ["height"] = "Hght", ["resolution"] = "Rslt",
             ["srcBlackMin"] = "SrcB", ["srcBlackMax"] = "Srcl", ["srcWhiteMin"] = "SrcW", ["srcWhiteMax"] = "Srcm",
             ["destBlackMin"] = "DstB", ["destBlackMax"] = "Dstl", ["destWhiteMin"] = "DstW", ["destWhiteMax"] = "Dstt",
         };
