@@ -78,13 +78,19 @@ namespace Photoshop
             return true;
         }
 
-        /// <summary>Sets the application's unit or playback preferences.</summary>
+        /// <summary>Sets the application's unit, playback or contour preferences.</summary>
         [Handles("set")]
         static bool SetPreferences(ActionDescriptor descriptor)
         {
             var part = First(descriptor);
             if (part == null || part.Form != ReferenceFormType.Property || !(Resolve(Reference(descriptor).Parts, 1) is Application))
                 return false;
+            if (part.Key == SID("shapeCurveType"))
+            {
+                string path = descriptor.GetPath(SID("to"));
+                ContourFile = File.Exists(path) ? path : throw Refuse("Could not load the contours: " + path + " was not found");
+                return true;
+            }
             var to = descriptor.GetObjectValue(SID("to"));
             if (part.Key == SID("unitsPrefs"))
             {

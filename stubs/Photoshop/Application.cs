@@ -44,10 +44,14 @@ namespace Photoshop
         public static string TypeUnits { get; set; }
         public static string PlaybackPerformance { get; set; }
         public static string Tool { get; set; }
+        /// <summary>The contour (shape curve) file the preferences name.</summary>
+        public static string ContourFile { get; set; }
         /// <summary>What the pixel clipboard holds, in words (null: empty).</summary>
         public static string Clipboard { get; set; }
         /// <summary>The copied layer style (null: none copied).</summary>
         public static List<string> StyleClipboard { get; set; }
+        /// <summary>False while Photoshop starts or is busy: it rejects calls.</summary>
+        public static bool Answering { get; set; }
         static int lastDocumentID;
 
         static Application() => Reset();
@@ -64,8 +68,10 @@ namespace Photoshop
             TypeUnits = "RrPt";
             PlaybackPerformance = "accelerated";
             Tool = "moveTool";
+            ContourFile = null;
             Clipboard = null;
             StyleClipboard = null;
+            Answering = true;
             lastDocumentID = 0;
         }
 
@@ -89,10 +95,20 @@ namespace Photoshop
             set => Current = value;
         }
 
-        public string Version => VersionNumber;
+        static void Answer()
+        {
+            if (!Answering)
+                throw Refuse("Call was rejected by callee", unchecked((int)0x80010001));
+        }
+
+        public string Version
+        {
+            get { Answer(); return VersionNumber; }
+        }
 
         public string DoJavaScript(string script, object arguments = null, object executionMode = null)
         {
+            Answer();
             Scripts.Add(script);
             return "";
         }
