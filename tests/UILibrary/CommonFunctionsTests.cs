@@ -51,6 +51,9 @@ namespace Tests.UILibrary
             DoJavaScript("funcLib/BaseFunctions.jsx", "Tint(1);", "Tint");
             Assert.Contains("suspendHistory(\"Tint\"", Application.Scripts[1]);
             Assert.StartsWith(BaseFunctions, Application.Scripts[1]);
+            // An instruction's history step is named after the function it calls.
+            RunJSXInstruction("", "SavePreset('a');", true, true);
+            Assert.Contains("suspendHistory(\"SavePreset\"", Application.Scripts[2]);
         }
 
         [Fact]

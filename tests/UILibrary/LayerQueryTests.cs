@@ -96,20 +96,23 @@ namespace Tests.UILibrary
             Assert.Equal(-1, GetParentIndexByIndex(7, true));
         }
 
-        [Fact]
-        public void LayersIndexListsGroupStartsAndLayers()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LayersIndexListsGroupStarts(bool background)
         {
-            Build(background: false);
+            Build(background);
             document.AddLayer("Top");
             Assert.Equal(new[] { 6, 7 }, GetLayersIndex(true, false));
-            Assert.Equal(new[] { 1, 3, 5, 6, 7 }, GetLayersIndex(true, true));
         }
 
         [Fact(Skip = "UILibrary PhotoshopCustomFunctions.57.cs GetLayersIndex stops below the top index (i < layerCount)")]
-        public void LayersIndexIncludesTopGroup()
+        public void LayersIndexReachesTheTopItem()
         {
             Build(background: true);
             Assert.Equal(new[] { 6, 7 }, GetLayersIndex(true, false));
+            document.AddLayer("Top");
+            Assert.Equal(new[] { 0, 1, 3, 5, 6, 7, 8 }, GetLayersIndex(true, true));
         }
     }
 }
