@@ -68,7 +68,6 @@ namespace Photoshop
         public bool GetBoolean(int key) => Get(key).As<bool>(DescValueType.BooleanType, "The value");
         public int GetClass(int key) => Get(key).As<int>(DescValueType.ClassType, "The value");
         public double GetDouble(int key) => Get(key).As<double>(DescValueType.DoubleType, "The value");
-        public int GetEnumerationType(int key) => Get(key).Qualifier;
         public int GetEnumerationValue(int key) => Get(key).As<int>(DescValueType.EnumeratedType, "The value");
         public int GetInteger(int key) => Get(key).As<int>(DescValueType.IntegerType, "The value");
         public ActionList GetList(int key) => Get(key).As<ActionList>(DescValueType.ListType, "The value");
@@ -77,7 +76,6 @@ namespace Photoshop
         public string GetPath(int key) => Get(key).As<string>(DescValueType.AliasType, "The value");
         public ActionReference GetReference(int key) => Get(key).As<ActionReference>(DescValueType.ReferenceType, "The value");
         public string GetString(int key) => Get(key).As<string>(DescValueType.StringType, "The value");
-        public int GetUnitDoubleType(int key) => Get(key).Qualifier;
         public double GetUnitDoubleValue(int key) => Get(key).As<double>(DescValueType.UnitDoubleType, "The value");
 
         /// <summary>A copy holding only the given key, as Photoshop answers a reference to one property.</summary>

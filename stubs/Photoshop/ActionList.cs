@@ -23,7 +23,6 @@ namespace Photoshop
         public void PutObject(int classID, ActionDescriptor value) => values.Add(new Value { Type = DescValueType.ObjectType, Data = value, Qualifier = classID });
         public void PutReference(ActionReference value) => values.Add(new Value { Type = DescValueType.ReferenceType, Data = value });
 
-        public int GetObjectType(int index) => Get(index).Qualifier;
         public ActionDescriptor GetObjectValue(int index) => Get(index).As<ActionDescriptor>(DescValueType.ObjectType, "The item");
         public ActionReference GetReference(int index) => Get(index).As<ActionReference>(DescValueType.ReferenceType, "The item");
     }

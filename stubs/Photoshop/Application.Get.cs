@@ -25,8 +25,6 @@ namespace Photoshop
                     return index >= 1 && index <= OpenDocuments.Count ? OpenDocuments[index - 1] : throw Refuse("No document at index " + index);
                 case ReferenceFormType.Identifier:
                     return OpenDocuments.FirstOrDefault(document => document.Id == (int)part.Value) ?? throw Refuse("No document with ID " + part.Value);
-                case ReferenceFormType.Name:
-                    return OpenDocuments.FirstOrDefault(document => document.Name == (string)part.Value) ?? throw Refuse("No document named " + part.Value);
             }
             throw Refuse("Unsupported document reference");
         }
@@ -81,9 +79,7 @@ namespace Photoshop
                 descriptor.PutPath(SID("fileReference"), document.FullName);
             descriptor.PutUnitDouble(SID("width"), SID("pixelsUnit"), document.Width);
             descriptor.PutUnitDouble(SID("height"), SID("pixelsUnit"), document.Height);
-            descriptor.PutUnitDouble(SID("resolution"), SID("densityUnit"), document.Resolution);
             descriptor.PutInteger(SID("numberOfLayers"), document.NumberOfLayers);
-            descriptor.PutInteger(SID("itemIndex"), OpenDocuments.IndexOf(document) + 1);
         }
 
         [Describes]
@@ -96,7 +92,6 @@ namespace Photoshop
             descriptor.PutBoolean(SID("background"), layer.IsBackgroundLayer);
             descriptor.PutBoolean(SID("visible"), layer.Visible);
             descriptor.PutDouble(SID("opacity"), layer.Opacity);
-            descriptor.PutEnumerated(SID("mode"), SID("blendMode"), SID(layer.BlendMode));
             if (layer.Kind == Layer.Group)
                 descriptor.PutInteger(SID("numberOfLayers"), layer.Document.Span(layer).Count - 2);
             if (layer.Color != null)

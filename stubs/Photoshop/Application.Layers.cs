@@ -116,12 +116,8 @@ namespace Photoshop
                 return false;
             var layer = LayerOf(descriptor);
             var to = descriptor.GetObjectValue(SID("to"));
-            if (Has(to, "name"))
-                layer.Name = to.GetString(SID("name"));
             if (Has(to, "opacity"))
                 layer.Opacity = to.GetUnitDoubleValue(SID("opacity"));
-            if (Has(to, "mode"))
-                layer.BlendMode = Enumerated(to, "mode");
             if (Has(to, "blendRange"))
             {
                 var ranges = to.GetList(SID("blendRange"));

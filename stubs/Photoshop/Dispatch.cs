@@ -8,7 +8,7 @@ namespace Photoshop
 {
     /// <summary>
     /// Photoshop's objects are reached through IDispatch, whose name lookup ignores case, so the
-    /// code may call putEnumerated as well as PutEnumerated. Members whose spelling matches are
+    /// code may call putEnumerated as well as PutEnumerated. Methods whose spelling matches are
     /// bound directly; any other spelling is found here by name, ignoring case.
     /// </summary>
     public abstract class Dispatch : DynamicObject
@@ -17,32 +17,15 @@ namespace Photoshop
 
         public override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
         {
-            result = Invoke(binder.Name, BindingFlags.InvokeMethod, args);
-            return true;
-        }
-
-        public override bool TryGetMember(GetMemberBinder binder, out object result)
-        {
-            result = Invoke(binder.Name, BindingFlags.GetProperty | BindingFlags.GetField, new object[0]);
-            return true;
-        }
-
-        public override bool TrySetMember(SetMemberBinder binder, object value)
-        {
-            Invoke(binder.Name, BindingFlags.SetProperty | BindingFlags.SetField, new[] { value });
-            return true;
-        }
-
-        object Invoke(string name, BindingFlags kind, object[] args)
-        {
             try
             {
-                return GetType().InvokeMember(name, Lookup | kind, null, this, args);
+                result = GetType().InvokeMember(binder.Name, Lookup | BindingFlags.InvokeMethod, null, this, args);
+                return true;
             }
             catch (MissingMemberException)
             {
                 // IDispatch answers an unknown name with DISP_E_UNKNOWNNAME.
-                throw Application.Refuse("Unknown name " + name, unchecked((int)0x80020006));
+                throw Application.Refuse("Unknown name " + binder.Name, unchecked((int)0x80020006));
             }
             catch (TargetInvocationException error)
             {

@@ -81,7 +81,7 @@ namespace Photoshop
         {
             Insert(Items.Count, new Layer { Name = "</Layer group>", Kind = Layer.GroupEnd, Visible = false });
             contents?.Invoke();
-            return Insert(Items.Count, new Layer { Name = name, Kind = Layer.Group, BlendMode = "passThrough" });
+            return Insert(Items.Count, new Layer { Name = name, Kind = Layer.Group });
         }
 
         internal Layer Insert(int position, Layer layer)
@@ -124,12 +124,9 @@ namespace Photoshop
 
         public void ResizeImage(object width, object height, object resolution, object resampleMethod)
         {
-            double ratio = resolution == null ? 1 : Convert.ToDouble(resolution) / Resolution;
-            if (Convert.ToInt32(resampleMethod) != 1)
-            {
-                Width = width == null ? Math.Round(Width * ratio) : Convert.ToDouble(width);
-                Height = height == null ? Math.Round(Height * ratio) : Convert.ToDouble(height);
-            }
+            // Only resizing without resampling (1), which keeps the pixels, is modelled.
+            if (Convert.ToInt32(resampleMethod) != 1 || width != null || height != null)
+                throw Application.Refuse("Resampling is not modelled by the stand-in");
             if (resolution != null)
                 Resolution = Convert.ToDouble(resolution);
         }

@@ -1,6 +1,5 @@
 // Stand-in for Photoshop, the host program, which is not rebuilt: a layer, group start or group end.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Photoshop
 {
@@ -17,8 +16,6 @@ namespace Photoshop
         public bool Visible { get; set; } = true;
         /// <summary>Percent.</summary>
         public double Opacity { get; set; } = 100;
-        /// <summary>The blend mode's string ID.</summary>
-        public string BlendMode { get; set; } = "normal";
         /// <summary>Left, top, right, bottom in pixels; all 0 for an empty layer.</summary>
         public double[] Bounds { get; set; } = new double[4];
         /// <summary>What the layer's pixels show, in words ("" for none).</summary>
@@ -40,24 +37,5 @@ namespace Photoshop
         public string Section => Kind == Group ? "layerSectionStart" : Kind == GroupEnd ? "layerSectionEnd" : "layerSectionContent";
         /// <summary>Photoshop's itemIndex: from 1 at the bottom item, background included.</summary>
         public int ItemIndex => Document.Items.IndexOf(this) + 1;
-
-        /// <summary>A group's direct children, top first.</summary>
-        public Collection<Layer> Layers
-        {
-            get
-            {
-                if (Kind != Group)
-                    throw Application.Refuse("Only a group has layers");
-                var inside = Document.Span(this);
-                var children = new List<Layer>();
-                for (int i = inside.Count - 2, depth = 0; i > 0; i--)
-                {
-                    if (depth == 0 && inside[i].Kind != GroupEnd) children.Add(inside[i]);
-                    if (inside[i].Kind == Group) depth++;
-                    if (inside[i].Kind == GroupEnd) depth--;
-                }
-                return new Collection<Layer>(children);
-            }
-        }
     }
 }

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Threading;
-using System.Threading.Tasks;
 using Photoshop;
 using Xunit;
 using static UILibrary.CommonFunctions;
@@ -60,10 +59,11 @@ namespace Tests.UILibrary
         public void PassiveInstructionWaitsUntilPhotoshopAnswers()
         {
             Application.Answering = false;
-            var answer = Task.Run(() => { Thread.Sleep(1500); Application.Answering = true; });
+            var answer = new Thread(() => { Thread.Sleep(1500); Application.Answering = true; });
+            answer.Start();
             RunJSXInstructionPassive("", "Ready();", true);
             Assert.Equal("Ready();", Assert.Single(Application.Scripts));
-            answer.Wait();
+            answer.Join();
         }
 
         [Fact]

@@ -30,6 +30,8 @@ namespace Tests.UILibrary
             Assert.Equal("", GetDocumentFullNameByIndex(2));
             Assert.Null(GetDocumentFullNameByIndex(4));
             Assert.Equal(new object[] { "/maps/a.psd", "", "/maps/c.psd" }, GetDocumentNames().ToArray());
+            Assert.Equal(Application.OpenDocuments[2].Id, GetDocIDFromName("c.psd"));
+            Assert.Equal(-1, GetDocIDFromName("z.psd"));
         }
 
         [Fact]
