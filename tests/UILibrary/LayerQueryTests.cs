@@ -29,6 +29,8 @@ namespace Tests.UILibrary
             Assert.Equal("H", GetActiveLayerName());
             Assert.Equal(h.Id, GetLayerIDOfActiveLayer());
             Assert.Equal(7, GetItemIndexOfActiveLayer());
+            var app = global::UILibrary.EvvezoPSWrapper.App;
+            Assert.Equal("H", (string)app.ExecuteActionGet((dynamic)GetLayerReference()).GetString((int)app.StringIDToTypeID("name")));
         }
 
         [Fact]
