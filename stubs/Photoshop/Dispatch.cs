@@ -24,8 +24,9 @@ namespace Photoshop
             }
             catch (MissingMemberException)
             {
-                // IDispatch answers an unknown name with DISP_E_UNKNOWNNAME.
-                throw Application.Refuse("Unknown name " + binder.Name, unchecked((int)0x80020006));
+                // An unknown name fails in the binder, as it does for a COM object.
+                result = null;
+                return false;
             }
             catch (TargetInvocationException error)
             {
