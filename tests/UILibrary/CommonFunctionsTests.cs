@@ -110,6 +110,31 @@ namespace Tests.UILibrary
         }
 
         [Fact]
+        public void SharedFolderGetsThePresetFoldersAndShippedPresets()
+        {
+            string shared = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string before = Settings.Default.SharedFolder;
+            try
+            {
+                Settings.Default.SharedFolder = shared;
+                SolveSharedFolder();
+                Assert.Equal(shared, Settings.Default.SharedFolder);
+                string kept = Path.Combine(shared, "presets", "Material Masks", "Default.xml");
+                Directory.CreateDirectory(Path.GetDirectoryName(kept));
+                File.WriteAllText(kept, "mine");
+                CreateSharedFolderContents();
+                Assert.True(Directory.Exists(Path.Combine(shared, "presets", "Smart Materials", "Custom")));
+                Assert.True(File.Exists(Path.Combine(shared, "presets", "NormalPresets", "General", "Standard", "Height to Normal.xml")));
+                Assert.Equal("mine", File.ReadAllText(kept));
+            }
+            finally
+            {
+                Settings.Default.SharedFolder = before;
+                Directory.Delete(shared, true);
+            }
+        }
+
+        [Fact]
         public void ScriptReturnIsReadFromTheTestRuntimeFolder()
         {
             string file = Path.Combine(GetRuntimePath("test"), "return.dat");
