@@ -49,7 +49,7 @@ namespace UILibrary
             int bgLayerCount = (DocumentHasBackground() == true) ? 0 : 1;
 
             int layerSectionStartId = (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection");
-            for (int i = bgLayerCount; i < layerCount; i++)
+            for (int i = bgLayerCount; i <= layerCount; i++)
             {
                 string sectionNameInfo = GetLayerType(i, (int)layerSectionStartId);
                 if (sectionNameInfo == "layerSectionStart")

@@ -108,7 +108,7 @@ namespace Tests.UILibrary
             Assert.Equal(new[] { 6, 7 }, GetLayersIndex(true, false));
         }
 
-        [Fact(Skip = "UILibrary PhotoshopCustomFunctions.57.cs GetLayersIndex stops below the top index (i < layerCount)")]
+        [Fact]
         public void LayersIndexReachesTheTopItem()
         {
             Build(background: true);
