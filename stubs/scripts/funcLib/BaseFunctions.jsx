@@ -3,7 +3,7 @@
 // arguments they call them with. Bodies are empty, except where a tool reads back what the
 // function writes.
 
-function PropagateActiveToPreviewer() {}
+function PropagateActiveToPreviewer(mapType, parallax) {}
 
 function PropagateActiveToPreviewer3D(layerName, isActiveLayer) {}
 
@@ -17,10 +17,13 @@ function SwitchColorPaintChannel(layerName) {}
 
 function ExitColorPaintMode(layerName, channelDocument) {}
 
-// DDO reads currentID.dat in the script runtime folder after this call.
+// DDO reads currentID.dat in the "script" runtime folder after this call.
 function Exit3DPaintMode()
 {
-    writeRuntimeFile('script', 'currentID.dat', activeDocument.activeLayer.id);
+    var file = new File(Folder.userData.fsName + '/Evvezo SUITE/scriptruntime/currentID.dat');
+    file.open('w');
+    file.write(activeDocument.activeLayer.id);
+    file.close();
 }
 
 function setOpacityByNameAndPropagateMap(name, value, redraw) {}
@@ -45,10 +48,14 @@ function openDocument(path) {}
 
 function setEyedropperTool() {}
 
-// CommonFunctions.GetJSXReturn reads return.dat: the foreground colour as hex.
+// CommonFunctions.GetJSXReturn reads return.dat in the "test" runtime folder: the colour picked,
+// as #AARRGGBB like a layer's Solid.
 function writeSolidToDiskSimple()
 {
-    writeRuntimeFile('test', 'return.dat', app.foregroundColor.rgb.hexValue);
+    var file = new File(Folder.userData.fsName + '/Evvezo SUITE/testruntime/return.dat');
+    file.open('w');
+    file.write('#FF' + app.foregroundColor.rgb.hexValue);
+    file.close();
 }
 
 function moveFromIDToID(fromID, toID) {}
@@ -62,15 +69,3 @@ function FindNearestLayerIndex(name) {}
 function HotReloadToggle(on) {}
 
 function BatchLoadImpulse() {}
-
-// The runtime folders are Folder.userData/Evvezo SUITE/<kind>runtime, as getRuntimePath in the
-// tools' own scripts gives them.
-function writeRuntimeFile(kind, name, text)
-{
-    var folder = new Folder(Folder.userData.fsName + '/Evvezo SUITE/' + kind + 'runtime');
-    if (!folder.exists) folder.create();
-    var file = new File(folder.fsName + '/' + name);
-    file.open('w');
-    file.write(text);
-    file.close();
-}
