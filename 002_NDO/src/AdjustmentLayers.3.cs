@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using UILibrary;
-using DataLib;
 using System.Windows.Threading;
 using System.Runtime.InteropServices;
 using Microsoft;
@@ -32,7 +31,7 @@ namespace NDO
             {
                 // Only a COMException becomes a false result. Any other exception reaches the
                 // caller.
-                App.ExecuteAction((int)App.StringIDToTypeID("channelMixer"), descriptor3, (int)PSDialogModes.psDisplayNoDialogs);
+                App.ExecuteAction((int)App.StringIDToTypeID("channelMixer"), descriptor3, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -1,6 +1,6 @@
 namespace NDO
 {
-    internal class AdjustmentLayers
+    internal partial class AdjustmentLayers
     {
         static dynamic m_App = null;
         static dynamic App

@@ -1,3 +1,4 @@
+using UILibrary;
 using Microsoft.Win32;
 
 using System.Windows;

@@ -4,10 +4,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
-using NDO.Menu;
 using NDO.AmbientOcclusion;
-using NDO.Color;
-using NDO.LayerLogic;
 
 namespace NDO
 {

@@ -2,24 +2,14 @@ using System;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
-using DataLib;
 using System.Windows.Controls;
-using Microsoft.Xml.Serialization.GeneratedAssembly;
-using Ookii.Dialogs.Wpf;
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
 using System.Runtime.CompilerServices;
-using UILibrary.Converters;
 using Color = System.Windows.Media.Color;
 using Point = System.Windows.Point;
-using Photoshop;
 using UILibrary;
 using System.Windows.Shell;
-using UILibrary.Adjusters;
-using SharpGL;
-using SharpGL.SceneGraph;
-using NDO.Retopo;
-using NDO.Managers;
 
 namespace NDO
 {

@@ -1,7 +1,5 @@
 using NDO.Normal;
 using UILibrary;
-using NDO.Scene;
-using NDO.Toolbox;
 using System;
 using System.IO;
 using System.Windows;

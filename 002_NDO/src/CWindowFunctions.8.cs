@@ -8,8 +8,6 @@ using System.Xml.Linq;
 using UILibrary;
 using System.Windows.Media.Animation;
 using System.Net.Sockets;
-using System.ServiceProcess;
-using DataLib.NDOData;
 using System.Windows.Threading;
 using System.Drawing;
 using System.Runtime.Serialization.Json;

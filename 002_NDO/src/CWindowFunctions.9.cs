@@ -1,8 +1,6 @@
 using Microsoft.Win32;
 using NDO.AmbientOcclusion;
-using NDO.Helpers;
 using NDO.Properties;
-using NDO.UserControls;
 using System;
 using System.Linq;
 using System.Windows;
@@ -10,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using UILibrary;
-using UILibrary.FolderBrowserDialog;
 
 namespace NDO
 {

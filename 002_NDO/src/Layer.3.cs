@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 using UILibrary;
-using UILibrary.Helpers;
 using NDO.Normal;
 
 namespace NDO
@@ -17,7 +16,7 @@ namespace NDO
             int LyrSctnID = (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection");
             // The item index counts the background layer, so it is reduced to leave it out; for
             // example, 5 becomes 4 when there is a background.
-            if (PhotoshopCustomFunctions.DocumentHasBackground()) CurLyrNum--;
+            if (UILibrary.PhotoshopCustomFunctions.DocumentHasBackground()) CurLyrNum--;
             m_Index = CurLyrNum;
             m_ID = EvvezoPSWrapper.App.ExecuteActionGet(m_LayerReference).GetInteger((int)EvvezoPSWrapper.App.CharIDToTypeID("LyrI"));
 

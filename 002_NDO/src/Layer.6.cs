@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using UILibrary;
-using DataLib;
 
 namespace NDO
 {

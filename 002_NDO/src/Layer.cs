@@ -10,7 +10,7 @@ namespace NDO
 
         private bool m_bIsNormal;          
         private bool m_bIsAmbientOcclusion;
-        private object m_LayerDescriptor;
+        private dynamic m_LayerDescriptor;
         private object m_LayerReference;
         private string m_Name;
         private double m_Opacity;

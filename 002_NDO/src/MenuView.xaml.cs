@@ -1,4 +1,3 @@
-using DataLib;
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -245,7 +244,7 @@ namespace NDO
 
         private void MenuItem_NewSculptLayer(object sender, MouseEventArgs e)
         {
-            CWindowFunctions.NewSculptLayer();
+            CWindowFunctions.NewSculptLayer(false);
         }
         private void MenuItem_NewEdgelessSculptLayer(object sender, MouseEventArgs e)
         {
@@ -325,7 +324,7 @@ namespace NDO
         private void MenuItem_Mix_NormalToNDO(object sender, System.Windows.RoutedEventArgs e)
         {
             PhotoshopCustomFunctions.NormalToNDO();
-            CWindowFunctions.SetNormalChannels();
+            CWindowFunctions.SetNormalChannels(false);
         }
 
         private void MenuItem_Mix_Overlay(object sender, System.Windows.RoutedEventArgs e)
@@ -348,7 +347,7 @@ namespace NDO
 
         private void SetNormalChannels(object sender, System.Windows.RoutedEventArgs e)
         {
-            CWindowFunctions.SetNormalChannels();
+            CWindowFunctions.SetNormalChannels(false);
         }
 
 

@@ -1,4 +1,3 @@
-using DataLib;
 using System;
 using System.Windows;
 using System.Windows.Media.Media3D;

@@ -1,3 +1,4 @@
+using UILibrary;
 namespace NDO
 {
     public partial class NormalObject

@@ -5,7 +5,6 @@ using System.Reflection.Emit;
 
 using Normal = NDO.Normal;
 using UILibrary;
-using DataLib;
 using System.Xml.Serialization;
 
 namespace NDO

@@ -1,4 +1,3 @@
-using AdobeLibrary;
 using NDO.Normal;
 using UILibrary;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using NDO.Normal;
-using NDO.Corners;
 using UILibrary;
 
 namespace NDO

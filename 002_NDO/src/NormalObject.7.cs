@@ -6,8 +6,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 
-using Asset;
-using DataObjects;
 using NDO;
 
 using UILibrary;

@@ -4,12 +4,7 @@ using System.Windows;
 using UILibrary;
 using NDO.Normal;
 using NDO;
-using NDO.Shape;
-using NDO.Bevel;
-using NDO.Slant;
 using NDO.Properties;
-using NDO.Depreciated;
-using NDO.Templates;
 using System.Windows.Ink;
 using System.Xml.XPath;
 

@@ -26,7 +26,7 @@ namespace NDO
 
             // With a background layer, the item index is shifted down by one before it is used as
             // a layer reference.
-            if (PhotoshopCustomFunctions.DocumentHasBackground())
+            if (UILibrary.PhotoshopCustomFunctions.DocumentHasBackground())
             {
                 itemIndex--;
             }
@@ -66,7 +66,7 @@ namespace NDO
                         {
                             GetLayerProperties(
                                 actionDescripor, out name, out opacity, out fillOpacity, out visible);
-                            layerSet = new Layer(typeof(Layer), actionDescripor, actionReference,
+                            layerSet = new Layer(actionDescripor, actionReference,
                                 layerType, name, opacity, fillOpacity, visible, false);
                         }
                         layerSectionBalance++;
@@ -85,7 +85,7 @@ namespace NDO
                             {
                                 GetLayerProperties(
                                     actionDescripor, out opacity, out fillOpacity, out visible);
-                                Layer tempLayer = new Layer(typeof(Layer), actionDescripor, actionReference,
+                                Layer tempLayer = new Layer(actionDescripor, actionReference,
                                     layerType, name, opacity, fillOpacity, visible, false);
                                 tempLayer.GetRootType();
                                 this.Add(tempLayer);

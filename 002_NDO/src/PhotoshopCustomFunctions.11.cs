@@ -7,12 +7,11 @@ using UILibrary;
 using System.Diagnostics;
 using System.Windows.Interop;
 using Microsoft.Win32;
-using HelpingHand;
 using System.Windows.Threading;
 
 namespace NDO
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
 
 

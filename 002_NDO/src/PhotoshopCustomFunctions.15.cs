@@ -1,5 +1,4 @@
 using System.Windows;
-using DataLib;
 using UILibrary;
 using System.Runtime.InteropServices;
 

@@ -1,5 +1,4 @@
 using UILibrary;
-using UILibrary.Imaging;
 using System;
 using System.Linq;
 using System.Xml.Serialization;

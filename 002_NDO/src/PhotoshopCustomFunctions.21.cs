@@ -1,5 +1,4 @@
-using Ps = Photoshop;
-using PsStudioScript = PhotoshopStudioScript;
+using UILibrary;
 
 namespace NDO
 {
@@ -13,12 +12,12 @@ namespace NDO
             // Values the binder cannot cast to int come back as their ToString() text.
             try
             {
-                if ((int)blendMode == (int)Ps.PsEnumTypes.psNormalBlend) { return "normal"; }
-                else if ((int)blendMode == (int)Ps.PsEnumTypes.psOverlay) { return "overlay"; }
-                else if ((int)blendMode == (int)Ps.PsEnumTypes.psSoftLight) { return "softLight"; }
-                else if ((int)blendMode == (int)Ps.PsEnumTypes.psHardLight) { return "hardLight"; }
-                else if ((int)blendMode == (int)Ps.PsEnumTypes.psVividLight) { return "vividLight"; }
-                else if ((int)blendMode == (int)Ps.PsEnumTypes.psLinearLight) { return "linearLight"; }
+                if ((int)blendMode == (int)EPsBlendMode.psNormalBlend) { return "normal"; }
+                else if ((int)blendMode == (int)EPsBlendMode.psOverlay) { return "overlay"; }
+                else if ((int)blendMode == (int)EPsBlendMode.psSoftLight) { return "softLight"; }
+                else if ((int)blendMode == (int)EPsBlendMode.psHardLight) { return "hardLight"; }
+                else if ((int)blendMode == (int)EPsBlendMode.psVividLight) { return "vividLight"; }
+                else if ((int)blendMode == (int)EPsBlendMode.psLinearLight) { return "linearLight"; }
 
                 else { return "normal"; }
             }

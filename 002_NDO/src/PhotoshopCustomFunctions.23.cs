@@ -1,7 +1,5 @@
 using System;
-using Assimp.Unmanaged.Collada.DAE;
 using System.Xml.Serialization;
-using Assimp;
 using System.Windows.Forms;
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
@@ -12,7 +10,6 @@ using System.Windows.Interop;
 using System.Windows.Media.Effects;
 using System.Drawing;
 using System.Drawing.Imaging;
-using DataLib;
 using UILibrary;
 
 using UnityPropType = System.UInt32;

@@ -2,10 +2,9 @@ using System.Runtime.InteropServices;
 
 namespace NDO
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
 
-        static dynamic App { get { return null; } }
 
         /// <summary>
         /// Sets zoom level to zoom string ID.

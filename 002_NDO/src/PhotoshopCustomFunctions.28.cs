@@ -6,9 +6,8 @@ namespace NDO
     /// <summary>
     /// This class contains some functions that don't work in Photoshop plugin library.
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        static dynamic App { get;  }
 
         /// <summary>
         /// Load the transparency of the current layer as the selection.

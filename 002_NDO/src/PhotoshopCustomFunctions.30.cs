@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using UILibrary;
 using System.Security.Principal;
-using DataLib;
 
 namespace NDO
 {

@@ -5,12 +5,8 @@ namespace NDO
     /// <summary>
     /// Contains functions that are not part of the PS Core Wrapper
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        static dynamic App
-        {
-            get { return UILibrary.EvvezoPSWrapper.App; }
-        }
         public static bool ClearLayerStyle()
         {
             dynamic actionDesc = UILibrary.EvvezoPSWrapper.GetActionDescriptor();

@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using System.Windows;
-using DataLib;
 using UILibrary;
 using PhotoshopController = UILibrary.EvvezoPSWrapper;
 

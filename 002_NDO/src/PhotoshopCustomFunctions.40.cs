@@ -2,14 +2,8 @@ using UILibrary;
 
 namespace NDO
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     { 
-        private static dynamic App
-        {
-            get {                                               
-                return EvvezoPSWrapper.App;
-            }
-        }
 
 
         public static dynamic DuplicateToNewDocument(string _document, string _name, bool _merged)

@@ -1,18 +1,10 @@
 using System.Runtime.InteropServices;
-using DataLib;
 using UILibrary;
 
 namespace NDO
 {
-  public class PhotoshopCustomFunctions
+  public partial class PhotoshopCustomFunctions
   {
-    static dynamic App
-    {
-      get
-      {
-        return DataLib.EvvezoLCD.MaterialAPI.App;
-      }
-    }
 
     public static bool AddLayerMask()
     {

@@ -3,12 +3,8 @@ using System.Windows;
 
 namespace NDO
     {
-        public class PhotoshopCustomFunctions
+        public partial class PhotoshopCustomFunctions
         {
-            static private dynamic App
-                {
-                    get => UILibrary.EvvezoPSWrapper.GetApp();
-                }
             public static bool DeleteLayerMask()
                 {
                     dynamic targetMaskDescriptor = UILibrary.EvvezoPSWrapper.GetActionDescriptor();

@@ -30,7 +30,7 @@ namespace NDO
                 // This scope counts only the children of the active layer.
                 count = App.ActiveDocument.ActiveLayer.Layers.Count;
             } else {
-                count = GetDocumentLayerCount();
+                count = UILibrary.PhotoshopCustomFunctions.GetDocumentLayerCount();
             }
 
             int numOflayers = count;
@@ -38,13 +38,13 @@ namespace NDO
 
             // Index 0 is scanned only when the document has a background layer; otherwise scanning
             // starts at 1.
-            int currIdx = !DocumentHasBackground() ? 1 : 0;
+            int currIdx = !UILibrary.PhotoshopCustomFunctions.DocumentHasBackground() ? 1 : 0;
             
             int stringId = (int)App.StringIDToTypeID("layerSection");
 
             for (int i = currIdx; i < numOflayers; ++i)
             {
-                string type = GetLayerType(i, stringId);
+                string type = UILibrary.PhotoshopCustomFunctions.GetLayerType(i, stringId);
 
                 // Group starts are always returned; other section content only when _includeLayers
                 // is set.

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.IO;
 
-using DataLib;
-using DataLib.TextureSet;
 using System.Xml.XPath;
 using System.Windows.Threading;
 using System.Windows.Forms;
@@ -22,10 +20,10 @@ namespace NDO
         {
             // Outside whole-document mode only the children of the active layer are counted, so
             // the active layer needs a Layers collection.
-            int layerCount = _searchEntireDocument ? GetDocumentLayerCount() : App.ActiveDocument.ActiveLayer.Layers.Count;
+            int layerCount = _searchEntireDocument ? UILibrary.PhotoshopCustomFunctions.GetDocumentLayerCount() : App.ActiveDocument.ActiveLayer.Layers.Count;
             // Item indexes begin at 0 only when a background layer exists; otherwise the first
             // layer is index 1.
-            int startIndex = DocumentHasBackground() ? 0 : 1;
+            int startIndex = UILibrary.PhotoshopCustomFunctions.DocumentHasBackground() ? 0 : 1;
 
             List<string> layerNames = new List<string>();
 
@@ -36,7 +34,7 @@ namespace NDO
             {
                 // layerSectionEnd entries are never added, so a group's name is listed once, at
                 // its opening entry.
-                string layerType = GetLayerType(i, layerSectionId);
+                string layerType = UILibrary.PhotoshopCustomFunctions.GetLayerType(i, layerSectionId);
 
                 if (layerType == "layerSectionStart")
                 {

@@ -8,13 +8,8 @@ namespace NDO
     /// Photoshop scripting helpers: one builds the script source that sets up a normal-map scaler
     /// group, and one opens a file through an action descriptor.
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        /// <summary>
-        /// GetApp is called again on every access. Calls on the result are bound at runtime, so a
-        /// misspelled member only fails when that line runs.
-        /// </summary>
-        private static dynamic App => EvvezoPSWrapper.GetApp();
         /// <summary>
         /// Returns script source without running it. The text only defines functions; nothing
         /// happens until the caller's script evaluates it and calls CreateScaler().

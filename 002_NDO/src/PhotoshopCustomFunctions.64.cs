@@ -6,7 +6,7 @@ namespace NDO{
     /// Static helpers that each build an ExtendScript string and run it in Photoshop through
     /// CommonFunctions.RunInvisibleJSXInstruction. No state is kept between calls.
     /// </summary>
-    public class PhotoshopCustomFunctions {
+    public partial class PhotoshopCustomFunctions {
         /// <summary>
         /// Turns the active layer of the active document, read as a height map, into a normal map
         /// in place, and renames that layer 'Normal'.

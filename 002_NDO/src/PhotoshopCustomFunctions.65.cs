@@ -7,7 +7,7 @@ namespace NDO
 	/// Each method builds a complete ExtendScript source that carries its own helper functions, and
 	/// the source is then handed to CommonFunctions to run.
 	/// </summary>
-	public class PhotoshopCustomFunctions
+	public partial class PhotoshopCustomFunctions
 	{
 
 		/// <summary>

@@ -1,4 +1,4 @@
-using UILibrary;
+﻿using UILibrary;
 
 namespace NDO
 {
@@ -7,12 +7,8 @@ namespace NDO
     /// conversions and passes it to CommonFunctions to run behind a progress message. Each script
     /// carries its own copies of the helper functions it calls, so every script stands alone.
     /// </summary>
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        /// <summary>
-        /// Holds the application object once it has been read from EvvezoPSWrapper.App.
-        /// </summary>
-        private static object m_App;
         /// <summary>
         /// Builds a 'Diffuse' document from the layer named 'HEIGHT' in the active document. The
         /// result has a 128 grey base, a 'Cavity' copy of the 'Very Fine Height' layer, a 'Volume'
@@ -560,25 +556,6 @@ function setBlend(mode) {
             // Runs with the same settings as the other two conversions. Only the script and the
             // progress text differ.
             CommonFunctions.RunInvisibleJSXInstruction("", script, true, true, true, "Generating AO...", 30); 
-        }
-
-        /// <summary>
-        /// Lazily reads the application object on first access and returns the cached reference
-        /// after that.
-        /// </summary>
-        private static object App 
-        {
-            get
-            {
-                // The wrapper is only read while the cache is null. If it returned null, the next
-                // access reads it again.
-                if (m_App == null)
-                {
-                    m_App = EvvezoPSWrapper.App;
-                }
-
-                return m_App;
-            }
         }
     }
 }

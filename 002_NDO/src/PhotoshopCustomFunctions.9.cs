@@ -3,9 +3,8 @@ using UILibrary;
 
 namespace NDO
 {
-    public class PhotoshopCustomFunctions
+    public partial class PhotoshopCustomFunctions
     {
-        static dynamic App => EvvezoPSWrapper.App;
 
         /// <summary>
         /// Custom select layer function to fix the issue with layer selection.

@@ -1,5 +1,4 @@
 using UILibrary;
-using DataLib;
 
 namespace NDO
 {

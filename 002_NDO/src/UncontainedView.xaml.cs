@@ -5,16 +5,9 @@ using System;
 using UILibrary;
 using System.Linq;
 using NDO.Normal;
-using NDO.Curvature;
-using NDO.Thickness;
-using NDO.Module;
 using System.IO;
 using System.Windows.Media.Media3D;
 using System.Text.RegularExpressions;
-using NDO.BakedLighting;
-using NDO.Previewer;
-using NDO.Albedo;
-using static PhotoshopCommonFunctions;
 
 /// <summary>
 /// Logique d'interaction pour UncontainedView.xaml

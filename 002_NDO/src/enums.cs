@@ -169,4 +169,15 @@ namespace NDO
         psColorReplacementTool = 16
     }
 
+    /// <summary>
+    /// The stroke bevel styles, by the same codes as their EBevel members, so a stored m_Bevel
+    /// compares equal to them.
+    /// </summary>
+    public enum EBevelType
+    {
+        BevelInnerStroke = EBevel.StrokeInner,
+        BevelOuterStroke = EBevel.StrokeOuter,
+        BevelCenterStroke = EBevel.StrokeEmboss
+    }
+
 }

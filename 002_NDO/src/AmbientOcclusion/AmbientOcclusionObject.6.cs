@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
-using InDesignEvolution;
 using System.Xml.Linq;
-using FolderBrowser;
-using DataLib;
 using UILibrary;
 using System.Text;
 using System.Text.RegularExpressions;

@@ -24,7 +24,7 @@ namespace NDO.AmbientOcclusion
                 {
                     // Layers are walked from last to first while the direction index counts up;
                     // with 3 layers, Layers[3] gets direction 0 and Layers[1] gets direction 2.
-                    SetDirectionalShadow(this, (EShadowDirection)(i - 1),
+                    SetDirectionalShadow((EShadowDirection)(i - 1),
                         m_AOLayerSet.Layers[layerCount - (i - 1)].Name,
                         "ao" + (i - 1) + (string)m_GUID);
                 }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Xml.Linq;
-using DataLib;
 using UILibrary;
 
 

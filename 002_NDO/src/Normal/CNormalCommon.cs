@@ -6,6 +6,7 @@ namespace NDO.Normal
     using System;
     using System.Runtime.CompilerServices;
     using Microsoft.CSharp.RuntimeBinder;
+    using UILibrary;
     
     internal static class CNormalCommon
     {
@@ -148,7 +149,7 @@ namespace NDO.Normal
         }
 
         #region SphereNormal modifications
-        public static void UpdatePreviewerFromActiveDocument(string mapType, bool waitUntilDone, bool import3DPaintLayer)
+        public static void UpdatePreviewerFromActiveDocument(string mapType = "Normal", bool waitUntilDone = false, bool import3DPaintLayer = false)
         {
             // Nothing is refreshed unless RedrawOnTweak and PreviewerIsVisible are both set.
             if (UILibrary.Properties.Settings.Default.RedrawOnTweak && UILibrary.Properties.Settings.Default.PreviewerIsVisible)

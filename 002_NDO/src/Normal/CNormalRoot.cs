@@ -1,3 +1,4 @@
+using UILibrary;
 using System;
 
 namespace NDO.Normal

@@ -1,7 +1,7 @@
 using Microsoft.CSharp.RuntimeBinder;
 using System.Runtime.CompilerServices;
 
-namespace ZENVANIX
+namespace NDO
 {
 	public partial class PhotoshopCustomFunctions
 	{
@@ -50,7 +50,8 @@ namespace ZENVANIX
 				}
 				num++;
 			}
-			return -1;
+			// Every path has that kind, so the run ends with the last one.
+			return num - 1;
 		}
 	}
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 
-namespace ZENVANIX {
+namespace NDO {
     public partial class PhotoshopCustomFunctions {
 
         public static bool IsSizeOfDocument() {
