@@ -12,7 +12,6 @@ using System.Xml;
 using System.Windows.Shapes;
 using UILibrary;
 using System.Linq;
-using DataLib;
 using Path = System.IO.Path;
 namespace DDO
 {
@@ -448,7 +447,7 @@ namespace DDO
         /// string literal, so they are escaped like \r and \n. Example: a'b\c becomes a\'b\\c. Null
         /// comes back as null, and string concatenation turns that into an empty literal ''.
         /// </summary>
-        private static string ToScriptString(string value)
+        internal static string ToScriptString(string value)
         {
             if (value == null)
                 return value;
@@ -738,7 +737,7 @@ namespace DDO
             if(UILibrary.Properties.Settings.Default.PreviewerIsVisible) {
                 if(DDO.Properties.Settings.Default.IsColorPaintMode) {
                     WaitFor3DPaintLayer(5000);
-                    CommonFunctions.RunInvisibleJSXInstruction("funcLib/BaseFunctions.jsx", "ExitColorPaintMode('" + ToScriptString(DDO.Properties.Settings.Default.ColorPaintLayer) + "', '" + ToScriptString(DDO.Properties.Settings.Default.ColorPaintChannelDocument) + "');", true, true, true, "Updating color layer...", 30);
+                    CommonFunctions.RunInvisibleJSXInstruction("funcLib/BaseFunctions.jsx", "ExitColorPaintMode('" + ToScriptString(DDO.Properties.Settings.Default.ColorPaintLayer) + "', '" + ToScriptString(DDO.Properties.Settings.Default.ColorPaintChannelDocument.ToString()) + "');", true, true, true, "Updating color layer...", 30);
                     ((dynamic)Application.Current.MainWindow).m_dDo.ClearLayerList();
                     ((dynamic)Application.Current.MainWindow).m_dDo.ForcePopulateLayerExplorer();
                 }

@@ -19,9 +19,9 @@ namespace DDO
             {
                 try
                 {
-                    rw.ry.rv.sa.rk.m_MapType = mapName;
+                    parent.ry.parent.sa.window.m_MapType = mapName;
                     ArrayList parentIds = new ArrayList();
-                    int activeLayerId = PhotoshopCustomFunctions.GetActiveLayerID();
+                    int activeLayerId = PhotoshopCustomFunctions.GetLayerIDOfActiveLayer();
                     int itemIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(activeLayerId);
                     string layerName = PhotoshopCustomFunctions.GetNameByItemID(activeLayerId);
                     bool isSectionStart = PhotoshopCustomFunctions.GetLayerType(itemIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionStart";
@@ -38,7 +38,7 @@ namespace DDO
 
                     // Opening the copy changes the active document, so the layer ID, index and
                     // name are read from the previous document before this call.
-                    EvvezoPSWrapper.App.Open(rw.fileCopy);
+                    EvvezoPSWrapper.App.Open(parent.fileCopy);
                     parentIds.Reverse();
 
                     try
@@ -54,7 +54,7 @@ namespace DDO
                     {
                     }
 
-                    rw.ry.rv.sa.rk.PopulateUI();
+                    parent.ry.parent.sa.window.PopulateUI();
                 }
                 catch (COMException)
                 {
@@ -77,24 +77,24 @@ namespace DDO
         private sealed class da
         {
             public string fileCopy;
-            public cw ry;
+            public FileContext ry;
 
             internal void rz()
             {
                 try
                 {
                     cz handler = new cz();
-                    handler.rw = this;
+                    handler.parent = this;
                     handler.mapName = Path.GetFileNameWithoutExtension(ry.file);
                     // For "Rock[Normal].psd" this yields "Normal". Without "[" the whole name is
                     // kept; without "]" Substring throws an ArgumentOutOfRangeException, which the
                     // COMException handler does not catch.
                     handler.mapName = handler.mapName.Substring(handler.mapName.LastIndexOf("[") + 1);
                     handler.mapName = handler.mapName.Substring(0, handler.mapName.LastIndexOf("]"));
-                    RadioButton mapButton = ry.rv.sa.rk.CreateMapRadioButton(handler.mapName);
-                    if (Path.GetFileName(ry.file) == ry.rv.sa.documentName)
+                    RadioButton mapButton = ry.parent.sa.window.CreateMapRadioButton(handler.mapName);
+                    if (Path.GetFileName(ry.file) == ry.parent.sa.documentName)
                     {
-                        ry.rv.sa.rk.m_MapType = handler.mapName;
+                        ry.parent.sa.window.m_MapType = handler.mapName;
                         mapButton.IsChecked = true;
                     }
                     // The handler is attached only after IsChecked is set, so pre-checking the
@@ -102,10 +102,10 @@ namespace DDO
                     mapButton.Checked += handler.OnMapChecked;
                     // Inserting at mapIndex and then removing the next child replaces the button
                     // already at that slot instead of adding a new one.
-                    ry.rv.sa.rk.MapComponents.Children.Insert(ry.rv.mapIndex, mapButton);
-                    if (ry.rv.sa.rk.MapComponents.Children.Count > ry.rv.mapIndex + 1)
+                    ry.parent.sa.window.MapComponents.Children.Insert(ry.parent.mapIndex, mapButton);
+                    if (ry.parent.sa.window.MapComponents.Children.Count > ry.parent.mapIndex + 1)
                     {
-                        ry.rv.sa.rk.MapComponents.Children.RemoveAt(ry.rv.mapIndex + 1);
+                        ry.parent.sa.window.MapComponents.Children.RemoveAt(ry.parent.mapIndex + 1);
                     }
                 }
                 catch (COMException)
@@ -117,14 +117,14 @@ namespace DDO
         private sealed class db
         {
             public int mapIndex;
-            public cr sa;
+            public DocumentStateContext sa;
 
             internal void sb()
             {
                 // Removes from the end until only the first mapIndex children remain.
-                while (sa.rk.MapComponents.Children.Count > mapIndex)
+                while (sa.window.MapComponents.Children.Count > mapIndex)
                 {
-                    sa.rk.MapComponents.Children.RemoveAt(sa.rk.MapComponents.Children.Count - 1);
+                    sa.window.MapComponents.Children.RemoveAt(sa.window.MapComponents.Children.Count - 1);
                 }
             }
         }

@@ -3,11 +3,7 @@ using System.Data;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
-using DataLib;
-using DataLib.Containers.Shading;
 using UILibrary;
-using AllSourceDataContainer = UILibrary.AllSourceDataContainer;
-using Asset = UILibrary.Asset;
 using Button = System.Windows.Controls.Button;
 using CheckBox = System.Windows.Controls.CheckBox;
 using MessageBox = System.Windows.MessageBox;
@@ -16,7 +12,6 @@ using MessageBoxImage = System.Windows.MessageBoxImage;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using TextBox = System.Windows.Controls.TextBox;
 using UserControl = System.Windows.Controls.UserControl;
-using Assimp;
 using System.Windows.Threading;
 
 namespace DDO

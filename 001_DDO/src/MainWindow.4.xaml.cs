@@ -4,12 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using System.Windows.Input;
 using UILibrary;
-using Geometry;
-using Geometry.Meshing;
-using Document;
-using Document.Views;
 using System.Drawing.Imaging;
-using Document.ChangedEventManager;
 
 
 namespace DDO

@@ -1,4 +1,3 @@
-using DDO.Properties;
 using Microsoft.Win32;
 using System;
 using System.Drawing;
@@ -20,7 +19,6 @@ using UILibrary;
 using System.Security.Policy;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using System.Runtime.CompilerServices;
-using DataLib;
 using System.Windows.Media.Media3D;
 using Settings = UILibrary.Properties.Settings;
 

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
 using UILibrary;
-using UILibrary.Properties;
 using Application = System.Windows.Application;
 using Point = System.Windows.Point;
 
@@ -249,7 +248,7 @@ namespace DDO
             // The cached application reference belongs to the killed process, so it is cleared and
             // obtained again for the new instance.
             EvvezoPSWrapper.m_App = null;
-            EvvezoPSWrapper.GetApplication();
+            _ = EvvezoPSWrapper.App;
 
             // All open windows are re-parented to the new editor process.
             foreach (Window w in Application.Current.Windows)

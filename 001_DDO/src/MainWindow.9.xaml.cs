@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using UILibrary;
-using DataLib;
 using System.Collections;
 using System.Linq;
 using System.Text.RegularExpressions;

@@ -132,7 +132,8 @@ namespace DDO
 							// check, so nested starts are skipped.
 							if (groupDepth == 0)
 							{
-								td.GetLayerProperties(descriptor, out scope.name, out opacity, out fillOpacity, out visible, out blendMode, out layerID);
+								scope.name = descriptor.GetString((int)EvvezoPSWrapper.App.CharIDToTypeID("Nm  "));
+								td.GetLayerProperties(descriptor, out opacity, out fillOpacity, out visible, out blendMode, out layerID);
 								string displayName = scope.name;
 								int bracketIndex = displayName.LastIndexOf(" [");
 								if (bracketIndex != -1)

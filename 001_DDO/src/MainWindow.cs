@@ -1,6 +1,3 @@
-using DDO_ObjLoader;
-using DDO_Shared;
-using FileTypes;
 using System;
 using System.Windows;
 using System.Xml.Serialization;

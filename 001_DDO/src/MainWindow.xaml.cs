@@ -23,8 +23,8 @@ namespace DDO
         //Declarations
         #region Declarations
 
-        private object App { get; }
-        private object m_App;
+        private dynamic App => EvvezoPSWrapper.App;
+        private dynamic m_App => EvvezoPSWrapper.App;
         private HwndSource hwndSource;
 
         private BackgroundWorker uiWorker;
@@ -604,7 +604,7 @@ namespace DDO
                 if (!this.IsVisible)
                     return;
 
-                int activeLayerID = PhotoshopCustomFunctions.GetActiveLayerID();
+                int activeLayerID = PhotoshopCustomFunctions.GetLayerIDOfActiveLayer();
                 // Kept as "Background" when the name lookup throws a COM error for the active
                 // layer ID.
                 String activeLayerName = "Background";
@@ -976,7 +976,7 @@ namespace DDO
                 for (int i = 1; i <= index; i++)
                 {
                     //If the index size is the same as the parent size, it means it is only layers.
-                    int activeItemIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(PhotoshopCustomFunctions.GetIDFromIndex(i));
+                    int activeItemIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(PhotoshopCustomFunctions.GetLayerIDByItemIndex(i));
                     if (PhotoshopCustomFunctions.GetLayerType(activeItemIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionContent"
                         && PhotoshopCustomFunctions.GetLayerVisibility(activeItemIndex))
                     {
@@ -995,7 +995,7 @@ namespace DDO
                 {
                     // Only visible content layers and visible group starts are listed; other
                     // section types are skipped.
-                    int activeLayerIDListed = PhotoshopCustomFunctions.GetIDFromIndex(i);
+                    int activeLayerIDListed = PhotoshopCustomFunctions.GetLayerIDByItemIndex(i);
                     int activeItemIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(activeLayerIDListed);
                     if (PhotoshopCustomFunctions.GetLayerType(activeItemIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionContent"
                         && PhotoshopCustomFunctions.GetLayerVisibility(activeItemIndex))
@@ -1042,7 +1042,7 @@ namespace DDO
                         });
 
                         // Groups are selected by ID, queried again for each group.
-                        if (activeLayerIDListed == PhotoshopCustomFunctions.GetActiveLayerID())
+                        if (activeLayerIDListed == PhotoshopCustomFunctions.GetLayerIDOfActiveLayer())
                         {
                             LayerList.Dispatcher.Invoke((Action)delegate
                             {
