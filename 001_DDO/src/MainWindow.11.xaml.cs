@@ -50,22 +50,6 @@ namespace DDO
         }
 
         /// <summary>
-        /// True while no map button shows the map of this document.
-        /// </summary>
-        private bool mapComponentIsNewMap(string fullName)
-        {
-            string mapName = PhotoshopCustomFunctions.GetMapName(fullName, false);
-            foreach (RadioButton mapButton in MapComponents.Children)
-            {
-                if ((String)mapButton.Content == mapName)
-                {
-                    return false;
-                }
-            }
-            return true;
-        }
-
-        /// <summary>
         /// Duplicates the active layer in every map of the project and refreshes the list.
         /// </summary>
         public void DuplicateLayer()

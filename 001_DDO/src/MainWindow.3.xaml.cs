@@ -189,6 +189,9 @@ namespace DDO
         private void SaveSelectedPreset_Click(object sender, RoutedEventArgs e)
         {
             Layer layer = LayerList.SelectedItem as Layer;
+            // With no layer selected there is nothing to save.
+            if (layer == null)
+                return;
 
             String SaveFolder = UILibrary.Properties.Settings.Default.SharedFolder + "\\presets\\Smart Materials\\Custom\\";
             String FileName = layer.DisplayName; 

@@ -119,6 +119,9 @@ namespace DDO
             PBRLibrary pbr = new PBRLibrary();
             pbr.ShowDialogCenteredToMouse();
             string idPath = pbr.PhysicalIDPath;
+            // A library closed without a choice leaves the layer as it is.
+            if (idPath == null)
+                return;
 
             // The redraw flag is true only when RedrawOnTweak and PreviewerIsVisible are both set
             // and Alt is not held on its own. Alt+Shift does not suppress the redraw.

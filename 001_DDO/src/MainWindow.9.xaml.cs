@@ -221,22 +221,7 @@ namespace DDO
 					File.WriteAllText(CommonFunctions.GetRuntimePath("script") + "\\currentMaterial.dat", parent.materialName);
 					item.IsSelected = true;
 				}
-				item.Selected += (object o, RoutedEventArgs args) =>
-				{
-					try
-					{
-						string tag = (o as ComboBoxItem).Tag.ToString();
-						PhotoshopCustomFunctions.OpenFile(tag);
-						string name = Path.GetFileName(tag);
-						name = name.Substring(0, name.LastIndexOf(" ["));
-						File.WriteAllText(CommonFunctions.GetRuntimePath("script") + "\\currentMaterial.dat", name);
-						window.PopulateUI();
-					}
-					catch (COMException)
-					{
-						return;
-					}
-				};
+				item.Selected += window.MaterialItem_Selected;
 				// This overwrites the slot in place: insert at materialIndex, then drop the item
 				// that was pushed one place down. For example, with three old items and two
 				// materials found, slots 0 and 1 are replaced and TrimMaterialItems removes the

@@ -6,13 +6,13 @@ using UILibrary;
 
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Input;
 using System.Windows.Interop;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace DDO
@@ -123,79 +123,9 @@ namespace DDO
                     List<String> inputPaths = new List<String>();
                     List<String> outputPaths = new List<String>();
                     List<String> exportPaths = new List<String>();
-                    bool deleteSource = false;
-                    bool hidePhotoshop = false;
-
-                    //Collect all arguments
-                    for (int i = 0; i < args.Length; i++)
-                    {
-                        String arg = args[i];
-                        if (arg.StartsWith("-"))
-                        {
-                            if (arg == "-inputpaths")
-                            {
-                                // Collects every following argument until the next one starting
-                                // with "-", so a path that itself begins with "-" ends the list.
-                                for (int x = i + 1; x < args.Length; x++)
-                                {
-                                    if (args[x].StartsWith("-"))
-                                    {
-                                        break;
-                                    }
-                                    else
-                                    {
-                                        inputPaths.Add(args[x]);
-                                    }
-                                }
-                            }
-                            else if (arg == "-outputpaths")
-                            {
-                                for (int x = i + 1; x < args.Length; x++)
-                                {
-                                    if (args[x].StartsWith("-"))
-                                    {
-                                        break;
-                                    }
-                                    else
-                                    {
-                                        outputPaths.Add(args[x]);
-                                    }
-                                }
-                            }
-                            else if (arg == "-exportpaths")
-                            {
-                                for (int x = i + 1; x < args.Length; x++)
-                                {
-                                    if (args[x].StartsWith("-"))
-                                    {
-                                        break;
-                                    }
-                                    else
-                                    {
-                                        exportPaths.Add(args[x]);
-                                    }
-                                }
-                            }
-                            else if (arg == "-deletesource")
-                            {
-                                // Reads the argument right after the flag; only the exact text "1"
-                                // turns it on, anything else leaves it off.
-                                deleteSource = args[i + 1] == "1";
-                            }
-                            else if (arg == "-hidephotoshop")
-                            {
-                                hidePhotoshop = args[i + 1] == "1";
-                            }
-                        }
-                    }
-
-                    if (exportPaths.Count == 0)
-                    {
-                        // Deleting the rendered output is only allowed when an export folder is
-                        // given, so a batch without -exportpaths never throws away its only
-                        // result.
-                        deleteSource = false;
-                    }
+                    bool deleteSource;
+                    bool hidePhotoshop;
+                    ReadBatchArguments(args, inputPaths, outputPaths, exportPaths, out deleteSource, out hidePhotoshop);
 
                     if (inputPaths.Count != 0)
                     {
@@ -347,6 +277,87 @@ namespace DDO
             }
             catch (Exception) { }
 
+        }
+
+        /// <summary>
+        /// Collects the command-line batch's arguments: the paths after -inputpaths,
+        /// -outputpaths and -exportpaths, and the flags -deletesource and -hidephotoshop.
+        /// </summary>
+        private static void ReadBatchArguments(String[] args, List<String> inputPaths, List<String> outputPaths, List<String> exportPaths, out bool deleteSource, out bool hidePhotoshop)
+        {
+            deleteSource = false;
+            hidePhotoshop = false;
+
+            //Collect all arguments
+            for (int i = 0; i < args.Length; i++)
+            {
+                String arg = args[i];
+                if (arg.StartsWith("-"))
+                {
+                    if (arg == "-inputpaths")
+                    {
+                        // Collects every following argument until the next one starting
+                        // with "-", so a path that itself begins with "-" ends the list.
+                        for (int x = i + 1; x < args.Length; x++)
+                        {
+                            if (args[x].StartsWith("-"))
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                inputPaths.Add(args[x]);
+                            }
+                        }
+                    }
+                    else if (arg == "-outputpaths")
+                    {
+                        for (int x = i + 1; x < args.Length; x++)
+                        {
+                            if (args[x].StartsWith("-"))
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                outputPaths.Add(args[x]);
+                            }
+                        }
+                    }
+                    else if (arg == "-exportpaths")
+                    {
+                        for (int x = i + 1; x < args.Length; x++)
+                        {
+                            if (args[x].StartsWith("-"))
+                            {
+                                break;
+                            }
+                            else
+                            {
+                                exportPaths.Add(args[x]);
+                            }
+                        }
+                    }
+                    else if (arg == "-deletesource")
+                    {
+                        // Reads the argument right after the flag; only the exact text "1"
+                        // turns it on, anything else leaves it off.
+                        deleteSource = args[i + 1] == "1";
+                    }
+                    else if (arg == "-hidephotoshop")
+                    {
+                        hidePhotoshop = args[i + 1] == "1";
+                    }
+                }
+            }
+
+            if (exportPaths.Count == 0)
+            {
+                // Deleting the rendered output is only allowed when an export folder is
+                // given, so a batch without -exportpaths never throws away its only
+                // result.
+                deleteSource = false;
+            }
         }
 
         public void MouseMoved(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -546,7 +557,7 @@ namespace DDO
         public void ForcePopulateLayerExplorer()
         {
 
-            if (!this.IsVisible)
+            if (!Dispatcher.Invoke(() => IsVisible))
                 return;
 
 
@@ -601,7 +612,7 @@ namespace DDO
                 // is "Rock".
                 string projectName = documentName.Substring(0, spaceIndex);
 
-                if (!this.IsVisible)
+                if (!Dispatcher.Invoke(() => IsVisible))
                     return;
 
                 int activeLayerID = PhotoshopCustomFunctions.GetLayerIDOfActiveLayer();
@@ -677,137 +688,33 @@ namespace DDO
                 layerTree.Add(layerParentIDForLoop);
                 layerTree.Reverse();
 
+                DocumentStateContext documentState = new DocumentStateContext();
+                documentState.window = this;
+                documentState.documentName = documentName;
+                documentState.documentPath = documentPath;
+                documentState.documentID = documentID;
+                documentState.activeLayerID = activeLayerID;
+                documentState.layerParentID = layerParentID;
+                documentState.projectName = projectName;
+                documentState.layerTree = layerTree;
+
                 //Make the Material Components combobox
                 if (projectName != lastProjectName)
                 {
-                    List<String> docNames = new List<string>();
-                    int materialIndex = 0;
-                    // Documents are visited from the last index down to 0, and each one is made
-                    // active in turn to read its full name, so the active document changes during
-                    // this loop.
-                    for (int i = count - 1; i >= 0; i--)
+                    // One entry per material open, in the order of the documents; the entry of this
+                    // project is selected.
+                    MaterialListContext materials = new MaterialListContext();
+                    materials.parent = documentState;
+                    materials.docNames = new List<string>();
+                    materials.materialIndex = 0;
+                    for (int i = 0; i < count; i++)
                     {
-                        // Dispatcher.Invoke is synchronous, so the captured loop variable i still
-                        // holds this iteration's value when the delegate runs.
-                        MaterialComponents.Dispatcher.Invoke((Action)delegate
-                        {
-                            //Since we are going backwards, we need to make sure the material we are on is first, no matter where we are in the current document.
-                            //This is really just in case we are in LocalOutput and there are multiple maps to select from.
-                            PhotoshopCustomFunctions.MakeActiveByIndex(i, false);
-                            string nextDocumentFullName = PhotoshopCustomFunctions.GetActiveDocumentFullName();
-                            if (nextDocumentFullName == null)
-                            {
-                                return;
-                            }
-                            String documentNameTemp = Path.GetFileName(nextDocumentFullName);
-                            if (docNames.Contains(documentNameTemp))
-                            {
-                                int docNamesIndex = materialIndex;
-                                try
-                                {
-                                    materialIndex = docNames.IndexOf(documentNameTemp);
-                                    String documentPathTemp = Path.GetDirectoryName(nextDocumentFullName);
-                                    if (File.Exists(documentPathTemp + @"\" + documentNameTemp))
-                                    {
-                                        ComboBoxItem materialOption = null;
-                                        int documentIDTemp = PhotoshopCustomFunctions.GetDocIDFromName(documentNameTemp);
-                                        if (PhotoshopCustomFunctions.IsMaterialGroup(documentNameTemp))
-                                        {
-                                            // Material-group documents take the text between the
-                                            // first "[" and the following "]": "Rock [Steel].psd"
-                                            // gives "Steel".
-                                            String materialName = documentNameTemp.Substring(documentNameTemp.IndexOf("[") + 1);
-                                            materialName = materialName.Substring(0, materialName.IndexOf("]"));
-                                            materialOption = CreateMeshgroupItem(materialName, nextDocumentFullName);
-                                        }
-                                        else
-                                        {
-                                            // Other documents take the text after the last "_" up
-                                            // to ".ps", with the first letter capitalised:
-                                            // "Rock_diffuse.psd" gives "Diffuse".
-                                            String materialName = documentNameTemp.Substring(documentNameTemp.LastIndexOf("_") + 1);
-                                            materialName = materialName.Substring(0, materialName.IndexOf(".ps"));
-                                            materialName = materialName.Substring(0, 1).ToUpper() + materialName.Substring(1);
-                                            materialOption = CreateMeshgroupItem(materialName, nextDocumentFullName);
-                                        }
-                                        if (documentIDTemp == documentID)
-                                        {
-                                            MaterialComponents.SelectedItem = materialOption;
-                                        }
-                                    }
-                                    // materialIndex is the insertion anchor; it is restored from
-                                    // before the lookup and moved one up, ready for the next
-                                    // earlier document.
-                                    materialIndex = docNamesIndex - 1;
-                                }
-                                catch (Exception) { }
-                            }
-                            else
-                            {
-                                //Search for the piece that is at position materialIndex, and place this doc before it
-                                ComboBoxItem meshGroupZeroItem = (ComboBoxItem)MaterialComponents.Items[materialIndex];
-                                // The anchor item's project name is the part of its file name
-                                // before " [".
-                                String meshgroupZeroItemDocName = Path.GetFileName(meshGroupZeroItem.Tag.ToString());
-                                String meshGroupZeroItemProjectName = meshgroupZeroItemDocName.Substring(0, meshgroupZeroItemDocName.IndexOf(" ["));
-
-                                //Not the same project - either place above it in order, or above it at the very top if there's not projectName match after searching
-                                if (meshGroupZeroItemProjectName != projectName)
-                                {
-                                    // Looks from the bottom of the combo for an item of the same
-                                    // project; if none is found, the document goes at the very
-                                    // top.
-                                    bool isTopmost = true;
-                                    for (int itemIndex = MaterialComponents.Items.Count - 1; itemIndex >= 0; itemIndex--)
-                                    {
-                                        ComboBoxItem nextItem = (ComboBoxItem)MaterialComponents.Items[itemIndex];
-                                        String nextDocName = Path.GetFileName(nextItem.Tag.ToString());
-                                        String nextProjectName = nextDocName.Substring(0, nextDocName.IndexOf(" ["));
-
-                                        if (nextProjectName == projectName)
-                                        {
-                                            docNames.Add(documentNameTemp);
-                                            MaterialComponents.Items.Insert(itemIndex - 1, CreateMeshgroupItem(PhotoshopCustomFunctions.GetMaterialName(nextDocumentFullName, false), nextDocumentFullName));
-                                            isTopmost = false;
-                                            break;
-                                        }
-                                    }
-                                    if (isTopmost)
-                                    {
-                                        //Insert at top
-                                        docNames.Insert(0, documentNameTemp);
-                                        MaterialComponents.Items.Insert(0, CreateMeshgroupItem(PhotoshopCustomFunctions.GetMaterialName(nextDocumentFullName, false), nextDocumentFullName));
-                                    }
-                                }
-                                else
-                                {
-                                    //Same project - need to worry about ordering, and whether it's a project or nah
-                                    //So we are on Diffuse and going to Normal for example. 
-                                    //Normal will always be later than _Displacement_, due to the fact that _Displacement would be the last possible map.
-                                    if (String.Compare(meshgroupZeroItemDocName, documentNameTemp) < 0)
-                                    {
-                                        docNames.Insert(materialIndex, documentNameTemp);
-                                        //Insert Above it since it's earlier in the alphabet
-                                        MaterialComponents.Items.Insert(materialIndex, CreateMeshgroupItem(PhotoshopCustomFunctions.GetMaterialName(nextDocumentFullName, false), nextDocumentFullName));
-                                    }
-                                    else
-                                    {
-                                        docNames.Insert(materialIndex + 1, documentNameTemp);
-                                        //Insert Below it since it comes later in the alphabet
-                                        MaterialComponents.Items.Insert(materialIndex + 1, CreateMeshgroupItem(PhotoshopCustomFunctions.GetMaterialName(nextDocumentFullName, false), nextDocumentFullName));
-                                    }
-                                    // Each same-project insertion moves the anchor one slot up for
-                                    // the next document visited.
-                                    materialIndex = materialIndex - 1;
-                                }
-                            }
-                        });
+                        MaterialDocumentContext material = new MaterialDocumentContext();
+                        material.index = i;
+                        material.parent = materials;
+                        MaterialComponents.Dispatcher.Invoke(new Action(material.AddMaterialItem));
                     }
-                    MaterialComponents.Dispatcher.Invoke((Action)delegate
-                    {
-                        //Need to select so the UI shows the selection upon launch (I think it thinks the first item has been selected before being populated)
-                        MaterialComponents.SelectedIndex = MaterialComponents.SelectedIndex;
-                    });
+                    MaterialComponents.Dispatcher.Invoke(new Action(materials.TrimMaterialItems));
                 }
 
                 // Matches every map file of the project in the same folder, for both .psd and
@@ -842,53 +749,7 @@ namespace DDO
                 }
                 else
                 {
-                    int mapIndex = 0;
-                    // Each file is opened to make it the active document so its full name and map
-                    // name can be read; after the loop the last file opened is the active one.
-                    foreach (String file in files2)
-                    {
-                        //This is a weird way to do it, but it works
-                        MapComponents.Dispatcher.Invoke((Action)delegate
-                        {
-                            //Well, we need to do an OPEN here OR an ADDTOUISELECTION. Activate doesn't seem to work.
-                            PhotoshopCustomFunctions.OpenByName(file, false);
-                            //Get the info of the newly focused document
-                            String mapComponentFullName = PhotoshopCustomFunctions.GetActiveDocumentFullName();
-                            String mapComponentName = Path.GetFileName(mapComponentFullName);
-
-                            if (mapComponentIsNewMap(mapComponentFullName))
-                            {
-                                MapComponents.Children.Insert(mapIndex, CreateMapRadioButton(PhotoshopCustomFunctions.GetMapName(mapComponentFullName, false)));
-                            }
-                        });
-                        // Advances for every file, whether or not a button was inserted for it.
-                        mapIndex = mapIndex + 1;
-                    }
-
-                    //Need to select the map so the UI reflects that you are browsing the right one
-
-                    MapComponents.Dispatcher.Invoke((Action)delegate
-                    {
-                        // Checks the button matching whatever document is active after the files
-                        // were opened.
-                        String selectedDocument = PhotoshopCustomFunctions.GetActiveDocumentFullName();
-                        if (selectedDocument != null)
-                        {
-                            String mapName = PhotoshopCustomFunctions.GetMapName(selectedDocument, false);
-                            if (mapName == null)
-                            {
-                                return;
-                            }
-                            foreach (RadioButton setChild in MapComponents.Children)
-                            {
-                                if ((String)setChild.Content == mapName)
-                                {
-                                    setChild.IsChecked = true;
-                                    break;
-                                }
-                            }
-                        }
-                    });
+                    PopulateMaps();
                 }
 
                 MapComponents.Dispatcher.Invoke((Action)delegate
@@ -899,16 +760,11 @@ namespace DDO
                 });
 
                 //Make the layer explorer
-                if (layerTree != previousLayerTree)
+                // The trees are compared by their IDs, so the crumbs are rebuilt only when the active
+                // layer sits in another group.
+                if (previousLayerTree == null || !layerTree.Cast<int>().SequenceEqual(previousLayerTree.Cast<int>()))
                 {
-                    LayerExplorer.Dispatcher.Invoke((Action)delegate {
-                        foreach (int item in layerTree)
-                        {
-                            int thisItemIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(item);
-                            String layerName = PhotoshopCustomFunctions.GetNameByItemID(item);
-                            LayerExplorer.Children.Add(CreateLayerTreeItem(layerName, true, thisItemIndex));
-                        }
-                    });
+                    LayerExplorer.Dispatcher.Invoke(new Action(documentState.BuildLayerTree));
                 }
 
                 // Set only for documents whose name contains " [Normal].".
@@ -964,117 +820,14 @@ namespace DDO
          */
         private void FindLayers(int index, string activeLayerName)
         {
-            // Runs on a separate worker, so the caller returns before the layer list is filled.
-            // The first pass counts the visible content layers from 1 to index; that count seeds
-            // the Y value of each item's Tag and is lowered by one for each item listed, groups
-            // included. At the end lastGroupSize is set to the final count minus 1, or to -1 when
-            // nothing was listed.
+            // Runs on a separate worker, so the caller returns before the layer list is filled:
+            // the worker lists the layers and groups below index as Layer rows, from the top down.
             BackgroundWorker backgroundWorker = new BackgroundWorker() { WorkerReportsProgress = true };
-            backgroundWorker.DoWork += delegate (object sender, DoWorkEventArgs e)
-            {
-                int counted = 0;
-                for (int i = 1; i <= index; i++)
-                {
-                    //If the index size is the same as the parent size, it means it is only layers.
-                    int activeItemIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(PhotoshopCustomFunctions.GetLayerIDByItemIndex(i));
-                    if (PhotoshopCustomFunctions.GetLayerType(activeItemIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionContent"
-                        && PhotoshopCustomFunctions.GetLayerVisibility(activeItemIndex))
-                    {
-                        counted = counted + 1;
-                    }
-                }
-
-                //Remove all so we start fresh
-                LayerList.Dispatcher.Invoke((Action)delegate
-                {
-                    LayerList.Items.Clear();
-                });
-
-                //Indexes don't exist yet in zero, so test a bit fwd
-                for (int i = index - 1; i >= 1; i--)
-                {
-                    // Only visible content layers and visible group starts are listed; other
-                    // section types are skipped.
-                    int activeLayerIDListed = PhotoshopCustomFunctions.GetLayerIDByItemIndex(i);
-                    int activeItemIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(activeLayerIDListed);
-                    if (PhotoshopCustomFunctions.GetLayerType(activeItemIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionContent"
-                        && PhotoshopCustomFunctions.GetLayerVisibility(activeItemIndex))
-                    {
-                        ReferenceItem item = new ReferenceItem();
-                        item.Content = PhotoshopCustomFunctions.GetNameByItemID(activeLayerIDListed);
-                        // X is the layer index, Y the running count before this item is added.
-                        item.Tag = new Point(i, counted);
-                        counted--;
-                        item.m_ItemId = activeLayerIDListed;
-
-                        // Matched by name, not ID, so every visible layer sharing the active
-                        // layer's name is flagged.
-                        if (activeLayerName != null && (String)item.Content == activeLayerName)
-                        {
-                            //Prevent it from being cleared
-                            item.m_INeedToBe = true;
-                        }
-
-                        LayerList.Dispatcher.Invoke((Action)delegate
-                        {
-                            LayerList.Items.Add(item);
-                        });
-
-                    }
-                    else if (PhotoshopCustomFunctions.GetLayerType(activeItemIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionStart" && PhotoshopCustomFunctions.GetLayerVisibility(activeItemIndex))
-                    {
-                        //Group
-                        ReferenceItem item = new ReferenceItem();
-                        item.Content = PhotoshopCustomFunctions.GetNameByItemID(activeLayerIDListed);
-                        item.Tag = new Point(i, counted);
-                        counted--;
-                        item.m_ItemId = activeLayerIDListed;
-
-                        if (activeLayerName != null && (String)item.Content == activeLayerName)
-                        {
-                            //Prevent it from being cleared
-                            item.m_INeedToBe = true;
-                        }
-
-                        LayerList.Dispatcher.Invoke((Action)delegate
-                        {
-                            LayerList.Items.Add(item);
-                        });
-
-                        // Groups are selected by ID, queried again for each group.
-                        if (activeLayerIDListed == PhotoshopCustomFunctions.GetLayerIDOfActiveLayer())
-                        {
-                            LayerList.Dispatcher.Invoke((Action)delegate
-                            {
-                                item.IsSelected = true;
-                            });
-                        }
-                    }
-                }
-
-                // An empty list gets no placeholder.
-                if (LayerList.Items.Count == 0)
-                {
-                    lastGroupSize = -1;
-                    return;
-                }
-
-                // The placeholder is added only when nothing ended up selected.
-                if (LayerList.SelectedItems.Count == 0)
-                {
-                    ReferenceItem item = new ReferenceItem();
-                    item.Content = "Select a layer or group!";
-                    item.Foreground = (Brush)TryFindResource("UIBackgroundDarkLessDark");
-
-                    LayerList.Dispatcher.Invoke((Action)delegate
-                    {
-                        LayerList.Items.Add(item);
-                    });
-                }
-
-                //Need to store size to help it clear for items within.
-                lastGroupSize = counted - 1;
-            };
+            dd layerLoader = new dd();
+            layerLoader.index = index;
+            layerLoader.activeLayerName = activeLayerName;
+            layerLoader.td = this;
+            backgroundWorker.DoWork += layerLoader.LoadAllLayersToList;
             backgroundWorker.RunWorkerAsync();
 
         }
