@@ -268,7 +268,7 @@ namespace NDO
          Properties.Settings.Default.NormalViewVisibility = true;
          break;
         }
-        case ERootType.Curvature:
+        case ERootType.AO:
         {
          AmbientOcclusionView view = _mainWindow.FindName("AmbientOcclusionView") as AmbientOcclusionView;
          view.DataContext = new AmbientOcclusionObject(EvvezoPSWrapper.App.ActiveDocument.ActiveLayer);

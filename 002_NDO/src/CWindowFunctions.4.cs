@@ -24,7 +24,7 @@ namespace NDO
                 string guid_new = (string)ShortGuid.NewGuid();
                 // Lowercased because bool.ToString() gives "True"/"False", which are not JS
                 // literals; the text is spliced into the script's if() conditions.
-                string is_ps_2015 = (EvvezoPSWrapper.Version >= 60).ToString().ToLower();
+                string is_ps_2015 = (EvvezoPSWrapper.Version >= 13).ToString().ToLower();
 
                 // The script does nothing if the active layer is neither a group nor a normal
                 // layer, or if the group is named 'NORMAL'. For a normal layer it works on the

@@ -56,7 +56,7 @@ namespace NDO {
                     }
                     else if (m_LastLayerName.StartsWith("ao0")) {
                         // Root type = AO
-                        m_RootType = ERootType.Ambientocclusion;
+                        m_RootType = ERootType.AO;
                         m_RootTypeImagePath = rootTypesPath + m_RootType.ToString() + fileExtension;
                     }
                     else if (m_Length > 0) {

@@ -68,7 +68,7 @@ namespace NDO
         {
             try
             {
-                if(EvvezoPSWrapper.Version >= 60)
+                if(EvvezoPSWrapper.Version >= 13)
                 {
                     NormalObject normalObject = new NormalObject();
                     CWindowFunctions.ReloadUI();

@@ -239,6 +239,7 @@ namespace NDO
 
         private void Menu_Presets_Loaded(object sender, RoutedEventArgs e)
         {
+            CreatePresetMenu(sender as MenuItem);
             UpdateLicenseItems();
         }
 
@@ -355,6 +356,8 @@ namespace NDO
 
         private void ToggleOpenGL_Clicked(object sender, RoutedEventArgs e)
         {
+            // The setting holds whether OpenGL is on; each click turns it the other way.
+            Properties.Settings.Default.ToggleOpenGL = !Properties.Settings.Default.ToggleOpenGL;
             PhotoshopCustomFunctions.ToggleOpenGL(Properties.Settings.Default.ToggleOpenGL);
         }
 

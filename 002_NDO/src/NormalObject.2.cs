@@ -182,7 +182,7 @@ try{
                     if(normal.typename != 'LayerSet') normal = normal.parent;
                     var rootLayer = normal.layers[normal.layers.length - 1];
                     var rootLayerName = rootLayer.name;
-                    if(" + (UILibrary.EvvezoPSWrapper.Version >= 60).ToString().ToLower() + @")
+                    if(" + (UILibrary.EvvezoPSWrapper.Version >= 13).ToString().ToLower() + @")
                     {
                         aD.activeLayer = rootLayer;
                     }

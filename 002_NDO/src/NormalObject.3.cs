@@ -269,7 +269,7 @@ namespace NDO
                 }                
                 
                 var rootLayerName = rootLayer.name;
-                if(" + (UILibrary.EvvezoPSWrapper.Version >= 60).ToString().ToLower() + @")
+                if(" + (UILibrary.EvvezoPSWrapper.Version >= 13).ToString().ToLower() + @")
                 {
                     rootLayer.name = ChangeRootProperty(rootLayerName, 'editMode', 'Normal');
                 }

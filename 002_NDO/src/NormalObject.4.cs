@@ -649,7 +649,7 @@ namespace NDO
                             rootLayer = normal.layers[normal.layers.length - 1];
                         }
 
-                        if(" + (EvvezoPSWrapper.Version >= 60).ToString().ToLower() + @")
+                        if(" + (EvvezoPSWrapper.Version >= 13).ToString().ToLower() + @")
                         {
                             aD.activeLayer = rootLayer;
                         }

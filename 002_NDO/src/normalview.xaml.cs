@@ -170,8 +170,8 @@ namespace NDO
 
 		private void NewMultiNormal_Click(object sender, RoutedEventArgs e)
 		{
-			// Versions below 60 get an alert instead.
-			if (EvvezoPSWrapper.Version >= 60)
+			// Versions before CS6 (major version 13) get an alert instead.
+			if (EvvezoPSWrapper.Version >= 13)
 			{
 				NormalObject n = (sender as Button).DataContext as NormalObject;
 				if (n.NormalEditMode == EEditMode.Sculpt)

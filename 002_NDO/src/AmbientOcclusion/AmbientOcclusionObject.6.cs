@@ -134,7 +134,7 @@ namespace NDO.AmbientOcclusion
                                 activeLayer = Duplicate('" + aoName + @"' + '" + sId + @"');
                                 activeLayer.name = '" + aoName + @"';
 
-                                if(" + (EvvezoPSWrapper.Version >= 60).ToString().ToLower() + @")
+                                if(" + (EvvezoPSWrapper.Version >= 13).ToString().ToLower() + @")
                                 {
                                     var aD = activeDocument;
                                     aD.activeLayer = activeLayer.layers[3];

@@ -82,7 +82,7 @@ for(var i = 0; i < layers.length; i++)
     newName = newName.replace(uid, newuid);
 
     if(" 
-+ (EvvezoPSWrapper.Version >= 60).ToString().ToLower() + @")
++ (EvvezoPSWrapper.Version >= 13).ToString().ToLower() + @")
     {
         layers[i].name = newName;
     }
