@@ -67,13 +67,31 @@ namespace SUITE
             CommonFunctions.KillAllPreviewerInstances();
         }
 
+        /// <summary>
+        /// Once up, the toolbar creates NDO's and DDO's windows; its buttons bring them up.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            NewNDO();
+            NewDDO();
+        }
+
+        private void NewNDO()
+        {
+            m_nDo = new NDO.MainWindow();
+            m_nDo.Closed += (s, args) => m_nDo = null;
+        }
+
+        private void NewDDO()
+        {
+            m_dDo = new DDO.MainWindow();
+            m_dDo.Closed += (s, args) => m_dDo = null;
+        }
+
         private void NDO_Click(object sender, RoutedEventArgs e)
         {
             if (m_nDo == null)
-            {
-                m_nDo = new NDO.MainWindow();
-                m_nDo.Closed += (s, args) => m_nDo = null;
-            }
+                NewNDO();
             m_nDo.Show();
             m_nDo.Activate();
         }
@@ -81,10 +99,7 @@ namespace SUITE
         private void DDO_Click(object sender, RoutedEventArgs e)
         {
             if (m_dDo == null)
-            {
-                m_dDo = new DDO.MainWindow();
-                m_dDo.Closed += (s, args) => m_dDo = null;
-            }
+                NewDDO();
             m_dDo.Show();
             m_dDo.Activate();
         }
