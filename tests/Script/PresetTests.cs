@@ -12,7 +12,7 @@ namespace Tests.Script
     /// lists them and applied as it applies them.</summary>
     public class PresetTests : PhotoshopTest
     {
-        [Fact(Skip = "The Photoshop stand-in has no Documents yet, which NormalObject reads first")]
+        [Fact]
         public void ListedPresetIsAppliedAsAGroupOfItsNormals()
         {
             string folder = EvvezoPSWrapper.GetScriptRoot() + "\\presets\\NormalPresets";
