@@ -173,7 +173,7 @@ namespace AssimpToBinary
 
             // strip numbers at the start of names as well, but not numbers at the end
             // example: "1002_2_Rock" gets stripped to simply "Rock"; while "MyRock1002_3" doesn't get stripped at all
-            groupName = Regex.Replace( groupName , @"^[\d-]*\s*" , "" );
+            groupName = Regex.Replace( groupName , @"^[\d_-]*\s*" , "" );
 
             // Keeps the text before the first space: "Rock Large" becomes "Rock".
             if (groupName.IndexOf(" ") != -1)

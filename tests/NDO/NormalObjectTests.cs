@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Linq;
+using NDO;
+using Photoshop;
+using UILibrary;
+using Xunit;
+using NDOSettings = NDO.Properties.Settings;
+
+namespace Tests.NDO
+{
+    /// <summary>The normal itself: creation, its look and the defaults kept in the settings.</summary>
+    public class NormalObjectTests : NDOTest
+    {
+        [Fact]
+        public void ANormalIsCreatedForTheActiveLayerOnlyWhenAutoCreateIsOn()
+        {
+            OpenWithLayer("Stones");
+
+            Assert.Null(new NormalObject(ERootType.Normal).LayerSet);
+            Assert.Empty(Application.Scripts);
+
+            NDOSettings.Default.AutoCreateNormal = true;
+            var normal = new NormalObject(ERootType.Normal);
+
+            Assert.Contains("rootType=[Normal]; gUID=[" + (string)normal.GUID + "]; editMode=[Normal]; ", Scripts);
+        }
+
+        [Fact]
+        public void MadeDefaultsAreSavedAndReadBackByTheNextNormal()
+        {
+            OpenWithLayer("Stones");
+            var normal = new NormalObject(false) { Size = 40, Shape = EShape.ChiseledShallow, Curve = "Half Round" };
+
+            normal.OverwriteDefaultProperties();
+            NDOSettings.Default.Save();
+            NDOSettings.Default.DefaultSize = 99;
+            NDOSettings.Default.Reload();
+
+            var next = new NormalObject(false);
+            Assert.Equal(40, next.Size);
+            Assert.Equal(EShape.ChiseledShallow, next.Shape);
+            Assert.Equal("Half Round", next.Curve);
+        }
+        [Fact]
+        public void AStrokeBevelIsRenderedAsStrokeEmboss()
+        {
+            OpenWithLayer("Stones");
+            var normal = new NormalObject(false) { Bevel = EBevel.StrokeOuter };
+
+            // Render ends by reloading the panel, which is not there in the tests.
+            Record.Exception(() => normal.Render());
+
+            string stroke = ((int)EBevel.StrokeOuter).ToString();
+            Assert.Contains("var isStrokeBevel = (" + stroke + " == " + (int)EBevel.StrokeInner + " || " + stroke + " == " + stroke + " || ", Scripts);
+        }
+
+        [Fact]
+        public void APresetBuildsTheNormalGroupAndPutsTheDilationBack()
+        {
+            OpenWithLayer("Photo");
+            NDOSettings.Default.Dilation = 3;
+
+            new NormalObject(false).ApplyPreset(CommonFunctions.GetScriptRoot() + "/presets/NormalPresets/General/Standard/Height to Normal.xml");
+
+            Assert.Contains("Apply preset", Scripts);
+            Assert.Contains("rootType=[MelraNorNormals]", Scripts);
+            Assert.Contains("Height to Normal", Scripts);
+            Assert.Equal(3, NDOSettings.Default.Dilation);
+        }
+    }
+}
