@@ -64,7 +64,7 @@ namespace NDO
             // opacity and blend mode, and it carries any layer mask over through a selection.
             // ChangeRootProperty replaces a "param=[value];" segment, so "a editMode=[Sculpt]; b"
             // becomes "a editMode=[Normal]; b". The C# bool is lowered into the text as true or
-            // false, so versions from 60 rename the layer directly and older ones rename it
+            // false, so versions from CS6 (13) rename the layer directly and older ones rename it
             // through an action.
             string js = SetDirectionalBevelJS() +
                 @"

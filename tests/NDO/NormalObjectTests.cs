@@ -67,5 +67,27 @@ namespace Tests.NDO
             Assert.Contains("Height to Normal", Scripts);
             Assert.Equal(3, NDOSettings.Default.Dilation);
         }
+        [Theory]
+        [InlineData("13.0.1", "true")]
+        [InlineData("12.1", "false")]
+        public void FromCS6OnTheRootLayerIsRenamedDirectly(string version, string direct)
+        {
+            OpenWithLayer("Stones");
+            Application.VersionNumber = version;
+
+            new NormalObject(false).ExitSculptMode();
+
+            Assert.Matches(@"if\(" + direct + @"\)\s*\{\s*rootLayer\.name = ChangeRootProperty\(rootLayerName, 'editMode', 'Normal'\);", Scripts);
+        }
+
+        [Fact]
+        public void RootPropertiesAreReadAndRewrittenInTheLayerName()
+        {
+            string name = "rootType=[Photograph]; gUID=[abc]; editMode=[Sculpt]; ";
+
+            Assert.Equal("Photograph", global::NDO.Normal.CNormalRoot.GetRootProperty(name, "rootType"));
+            Assert.Equal("rootType=[Photograph]; gUID=[abc]; editMode=[Zip]; ", global::NDO.Normal.CNormalRoot.ChangeRootProperty(name, "editMode", "Zip"));
+            Assert.ThrowsAny<System.ArgumentOutOfRangeException>(() => global::NDO.Normal.CNormalRoot.GetRootProperty("rootType=[Photograph", "rootType"));
+        }
     }
 }
