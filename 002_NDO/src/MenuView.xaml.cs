@@ -99,7 +99,7 @@ namespace NDO
                     // Underscores show as spaces, so "Rough_Metal" appears as "Rough Metal".
                     MenuItem item = new MenuItem() { Header = Path.GetFileNameWithoutExtension(i).Replace("_", " "), ItemContainerStyle = (Style)this.FindResource("CMSMenuItemExtended") };
                     _menuItem.Items.Add(item);
-                    string[] files = Directory.GetFiles(i);
+                    string[] files = Directory.GetFiles(i, "*.xml");
                     // Only files are counted, so a folder holding only subfolders is disabled too,
                     // though its subfolders are still added under it.
                     if (files.Length == 0)
@@ -165,7 +165,7 @@ namespace NDO
             // Kept so the normal document can be made active again after the conversion, which may
             // switch documents.
             dynamic normalDoc = EvvezoPSWrapper.App.ActiveDocument;
-            CommonFunctions.SetDefaultContourFile();
+            Normal.CNormalCommon.SetDefaultContourFile();
 
             NDO.Height.HeightObject convObject = new NDO.Height.HeightObject();
             CommonFunctions.UpdatePreviewerFromActiveDocument("Height");

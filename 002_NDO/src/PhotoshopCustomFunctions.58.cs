@@ -42,7 +42,7 @@ namespace NDO
             
             int stringId = (int)App.StringIDToTypeID("layerSection");
 
-            for (int i = currIdx; i < numOflayers; ++i)
+            for (int i = currIdx; i <= numOflayers; ++i)
             {
                 string type = UILibrary.PhotoshopCustomFunctions.GetLayerType(i, stringId);
 

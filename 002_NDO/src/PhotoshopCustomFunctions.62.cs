@@ -158,7 +158,7 @@ namespace NDO
                     case "ConvertToHHS":
                         if (inputType == "Normal")
                         {
-                            UILibrary.CommonFunctions.SetDefaultContourFile();
+                            Normal.CNormalCommon.SetDefaultContourFile();
                             NDO.Height.HeightObject theHeightObject = new NDO.Height.HeightObject();
                         }
                         UILibrary.CommonFunctions.UpdatePreviewerFromActiveDocument("Height", true);

@@ -234,7 +234,7 @@ namespace NDO
             }
             else
             {
-                CommonFunctions.SetDefaultContourFile();
+                CNormalCommon.SetDefaultContourFile();
 
                 // Convert grayscale document to RGB
                 dynamic doc = app.ActiveDocument;

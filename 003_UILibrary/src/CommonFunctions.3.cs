@@ -123,30 +123,6 @@ namespace UILibrary
             }
         }
 
-        /// <summary>
-        /// Points Photoshop's contour (shape curve) setting at Contours/standard.shc under the
-        /// script root. Returns false if Photoshop refuses it.
-        /// </summary>
-        public static bool SetDefaultContourFile()
-        {
-            dynamic app = EvvezoPSWrapper.App;
-            dynamic reference = EvvezoPSWrapper.GetActionReference();
-            reference.PutProperty((int)app.StringIDToTypeID("property"), (int)app.StringIDToTypeID("shapeCurveType"));
-            reference.PutEnumerated((int)app.StringIDToTypeID("application"), (int)app.StringIDToTypeID("ordinal"), (int)app.StringIDToTypeID("targetEnum"));
-            dynamic descriptor = EvvezoPSWrapper.GetActionDescriptor();
-            descriptor.PutReference((int)app.StringIDToTypeID("null"), reference);
-            descriptor.PutPath((int)app.StringIDToTypeID("to"), Path.Combine(GetScriptRoot(), "Contours", "standard.shc"));
-            try
-            {
-                app.ExecuteAction((int)app.StringIDToTypeID("set"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
-                return true;
-            }
-            catch (System.Runtime.InteropServices.COMException)
-            {
-                return false;
-            }
-        }
-
         private static string GetSuiteDataFolder()
         {
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Evvezo SUITE");

@@ -30,7 +30,7 @@ namespace UILibrary
                     if (m_LastLayerName.Contains("rootType=["))
                         SetRootType((ERootType)Enum.Parse(typeof(ERootType), GetRootProperty(m_LastLayerName, "rootType")), normalConversionPath);
                     else if (m_LastLayerName.StartsWith("ao0"))
-                        SetRootType(ERootType.Ambientocclusion, rootTypesPath);
+                        SetRootType(ERootType.AO, rootTypesPath);
                     else if (m_Length > 0)
                         SetRootType(ERootType.Material, rootTypesPath);
                     else

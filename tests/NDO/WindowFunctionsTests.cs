@@ -93,6 +93,15 @@ namespace Tests.NDO
         }
 
         [Fact]
+        public void DefaultContourFileIsTheShippedOne()
+        {
+            global::NDO.Normal.CNormalCommon.SetDefaultContourFile();
+
+            Assert.EndsWith("standard.shc", Application.ContourFile);
+            Assert.True(System.IO.File.Exists(Application.ContourFile));
+        }
+
+        [Fact]
         public void HideAllViewsClearsEveryViewFlag()
         {
             NDOSettings.Default.NormalViewVisibility = true;

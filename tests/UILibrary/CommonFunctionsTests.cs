@@ -146,13 +146,6 @@ namespace Tests.UILibrary
         }
 
         [Fact]
-        public void DefaultContourFileIsTheShippedOne()
-        {
-            Assert.True(SetDefaultContourFile());
-            Assert.Equal(Path.Combine(GetScriptRoot(), "Contours", "standard.shc"), Application.ContourFile);
-        }
-
-        [Fact]
         public void FileIsLockedWhileAnotherHandleHoldsIt()
         {
             string file = Path.GetTempFileName();

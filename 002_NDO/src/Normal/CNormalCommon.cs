@@ -73,7 +73,7 @@ namespace NDO.Normal
 
             //run action
             actionReference.PutProperty(App.StringIDToTypeID("property"), App.StringIDToTypeID("shapeCurveType"));
-            actionDescriptor.PutEnumerated(App.StringIDToTypeID("application"), App.StringIDToTypeID("ordinal"), App.StringIDToTypeID("targetEnum"));
+            actionReference.PutEnumerated(App.StringIDToTypeID("application"), App.StringIDToTypeID("ordinal"), App.StringIDToTypeID("targetEnum"));
             actionDescriptor.PutReference(App.StringIDToTypeID("null"), actionReference);
             actionDescriptor.PutPath(App.StringIDToTypeID("to"), contourLocation);
             
