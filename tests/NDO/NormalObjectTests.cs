@@ -54,19 +54,6 @@ namespace Tests.NDO
             Assert.Contains("var isStrokeBevel = (" + stroke + " == " + (int)EBevel.StrokeInner + " || " + stroke + " == " + stroke + " || ", Scripts);
         }
 
-        [Fact]
-        public void APresetBuildsTheNormalGroupAndPutsTheDilationBack()
-        {
-            OpenWithLayer("Photo");
-            NDOSettings.Default.Dilation = 3;
-
-            new NormalObject(false).ApplyPreset(CommonFunctions.GetScriptRoot() + "/presets/NormalPresets/General/Standard/Height to Normal.xml");
-
-            Assert.Contains("Apply preset", Scripts);
-            Assert.Contains("rootType=[MelraNorNormals]", Scripts);
-            Assert.Contains("Height to Normal", Scripts);
-            Assert.Equal(3, NDOSettings.Default.Dilation);
-        }
         [Theory]
         [InlineData("13.0.1", "true")]
         [InlineData("12.1", "false")]

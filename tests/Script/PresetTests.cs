@@ -22,7 +22,10 @@ namespace Tests.Script
             Assert.True(File.Exists(folder + "\\customPreset.jpg"));
 
             Application.AddDocument("photo.psd");
+            global::NDO.Properties.Settings.Default.Dilation = 3;
             new NormalObject(false).ApplyPreset(Path.GetFullPath(preset));
+            // The dilation is the preset's largest size only while the preset is built.
+            Assert.Equal(3, global::NDO.Properties.Settings.Default.Dilation);
 
             string script = Application.Scripts.Last();
             Assert.Contains("MakeGroup('Height to Normal', 0, 'normal')", script);
