@@ -20,7 +20,7 @@ namespace SUITE
         /// <summary>The 3D previewer's process, or null while none was started.</summary>
         public Process m_3DO;
 
-        /// <summary>Set by DDO before it restarts Photoshop.</summary>
+        /// <summary>Set by DDO before it restarts Photoshop; the toolbar then makes DDO's window anew.</summary>
         public bool isRestarting;
 
         public ToolbarWindow()
@@ -85,7 +85,17 @@ namespace SUITE
         private void NewDDO()
         {
             m_dDo = new DDO.MainWindow();
-            m_dDo.Closed += (s, args) => m_dDo = null;
+            m_dDo.Closed += (s, args) =>
+            {
+                m_dDo = null;
+                // DDO closes itself after "Save and reboot Photoshop"; it comes back here.
+                if (isRestarting)
+                {
+                    isRestarting = false;
+                    NewDDO();
+                    m_dDo.Show();
+                }
+            };
         }
 
         private void NDO_Click(object sender, RoutedEventArgs e)
