@@ -29,7 +29,7 @@ namespace NDO
                 m_LayerReference = UILibrary.EvvezoPSWrapper.GetActionReference();
                 // The ordinal targetEnum reference points at the currently selected layer, so the
                 // descriptor below describes that layer.
-                app.putEnumerated(m_LayerReference, (Int32)app.StringIDToTypeID("layer"), (Int32)app.StringIDToTypeID("ordinal"), (Int32)app.StringIDToTypeID("targetEnum"));
+                ((dynamic)m_LayerReference).PutEnumerated((Int32)app.StringIDToTypeID("layer"), (Int32)app.StringIDToTypeID("ordinal"), (Int32)app.StringIDToTypeID("targetEnum"));
                 m_LayerDescriptor = app.ExecuteActionGet(m_LayerReference);
             }
             catch (Exception e)
@@ -39,17 +39,17 @@ namespace NDO
             // Each block is caught separately, so a failed read does not stop the later steps.
             try
             {
-                m_LayerType = app.TypeIDToStringID(app.GetEnumerationValue(m_LayerDescriptor, (Int32)app.StringIDToTypeID("layerSection")));
+                m_LayerType = app.TypeIDToStringID(m_LayerDescriptor.GetEnumerationValue((Int32)app.StringIDToTypeID("layerSection")));
 
-                m_Name = (String)app.GetString(m_LayerDescriptor, (Int32)app.CharIDToTypeID("Nm  "));
+                m_Name = (String)m_LayerDescriptor.GetString((Int32)app.CharIDToTypeID("Nm  "));
 
                 // Opacity arrives as a 0–100 percentage and is rescaled to 0–255; 50 gives 127.5,
                 // which Math.Round takes to 128.
-                m_Opacity = Math.Round(app.GetDouble(m_LayerDescriptor, (Int32)app.StringIDToTypeID("opacity")) * 255 / 100);
+                m_Opacity = Math.Round(m_LayerDescriptor.GetDouble((Int32)app.StringIDToTypeID("opacity")) * 255 / 100);
 
-                m_FillOpacity = Math.Round(app.GetDouble(m_LayerDescriptor, (Int32)app.StringIDToTypeID("fillOpacity")) * 255 / 100);
+                m_FillOpacity = Math.Round(m_LayerDescriptor.GetDouble((Int32)app.StringIDToTypeID("fillOpacity")) * 255 / 100);
 
-                m_Visible = (Boolean)app.GetBoolean(m_LayerDescriptor, (Int32)app.StringIDToTypeID("visible"));
+                m_Visible = (Boolean)m_LayerDescriptor.GetBoolean((Int32)app.StringIDToTypeID("visible"));
             }
             catch (Exception e)
             {

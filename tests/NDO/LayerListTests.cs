@@ -31,5 +31,25 @@ namespace Tests.NDO
             Assert.Equal("img/icons/roottypes/RootType_AO.png", rows[0].RootTypeImagePath);
             Assert.Equal(2, rows[0].Length);
         }
+
+        [Fact]
+        public void TheActiveLayerIsReadThroughItsDescriptor()
+        {
+            var document = Application.AddDocument("Material", 256, 256);
+            document.AddGroup("Stones", () =>
+            {
+                document.AddLayer("rootType=[Photograph]; gUID=[abc]; editMode=[Normal]; ");
+                document.AddLayer("Front");
+            });
+
+            var normal = new global::NDO.Layer(true);
+
+            Assert.Equal("Stones", normal.Name);
+            Assert.True(normal.IsNormal);
+            Assert.Equal(ERootType.Photograph, normal.RootType);
+
+            document.AddGroup("HEIGHT");
+            Assert.Equal("HEIGHT", new global::NDO.Layer(false).Name);
+        }
     }
 }
