@@ -241,7 +241,7 @@ catch(e)
 
     var projectFile = File(getRuntimePath('script') + '/currentProject.dat');
     projectFile.open('w');
-    projectFile.write(projectPath);
+    projectFile.write(previewerPath);
     projectFile.close();
 
         }
