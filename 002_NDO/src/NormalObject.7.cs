@@ -19,12 +19,12 @@ namespace NDO
 			XElement _preset = XElement.Load(_presetPath);
 
 			// Dilation is temporarily set to the largest integer Size among the preset's children
-			// and restored at the end. The value starts at 0, so zero or negative sizes leave it
-			// at 0.
+			// (a single-normal preset's own Size) and restored at the end. The value starts at 0,
+			// so zero or negative sizes leave it at 0.
 			int originalDilation = Properties.Settings.Default.Dilation;
 			int maxSize = 0;
 			int size = 0;
-			foreach (XElement elem in _preset.Elements())
+			foreach (XElement elem in _preset.Name == "NormalLayer" ? new[] { _preset } : _preset.Elements())
 			{
 				// Size must be an integer string here. A value such as "2.5" throws
 				// FormatException.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using NDO;
 using Photoshop;
 using UILibrary;
@@ -52,6 +53,26 @@ namespace Tests.NDO
 
             string stroke = ((int)EBevel.StrokeOuter).ToString();
             Assert.Contains("var isStrokeBevel = (" + stroke + " == " + (int)EBevel.StrokeInner + " || " + stroke + " == " + stroke + " || ", Scripts);
+        }
+
+        [Fact]
+        public void ASingleNormalPresetReachesPhotoshopWithItsValues()
+        {
+            OpenWithLayer("Stones");
+            string preset = System.IO.Path.GetTempFileName();
+            new XElement("NormalLayer", new XElement("Name", "Pebbles"), new XElement("Shape", EShape.Smooth), new XElement("Bevel", EBevel.Inner),
+                new XElement("Slant", ESlant.Up), new XElement("Curve", "Half Round"), new XElement("Blend", "psNormalBlend"), new XElement("Scale", 100),
+                new XElement("Size", 23), new XElement("Depth", 150), new XElement("Contrast", 68), new XElement("Opacity", 100), new XElement("Softness", 2),
+                new XElement("Falloff", 50), new XElement("PlaneFill", 100), new XElement("AntiAlias", 0), new XElement("ZFactor", 1)).Save(preset);
+            NDOSettings.Default.Dilation = 3;
+
+            new NormalObject(false).ApplyPreset(preset);
+            System.IO.File.Delete(preset);
+
+            Assert.Equal(3, NDOSettings.Default.Dilation);
+            Assert.Contains("stringIDToTypeID('blur'), stringIDToTypeID('pixelsUnit'), 23)", Scripts);
+            Assert.Contains("charIDToTypeID('srgR'), charIDToTypeID('#Prc'), 150)", Scripts);
+            Assert.Contains("'Half Round'", Scripts);
         }
 
         [Theory]
