@@ -124,7 +124,7 @@ namespace Tests.UILibrary
                 File.WriteAllText(kept, "mine");
                 CreateSharedFolderContents();
                 Assert.True(Directory.Exists(Path.Combine(shared, "presets", "Smart Materials", "Custom")));
-                Assert.True(File.Exists(Path.Combine(shared, "presets", "NormalPresets", "General", "Standard", "Height to Normal.xml")));
+                Assert.True(File.Exists(Path.Combine(shared, "presets", "NormalPresets", "General", "Height to Normal.xml")));
                 Assert.Equal("mine", File.ReadAllText(kept));
             }
             finally
