@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Runtime.InteropServices;
 using AssimpToBinary;
 using Xunit;
 
@@ -29,7 +30,7 @@ namespace Tests.NDO
 
         const string Quad = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\nvn 0 0 1\n";
 
-        [Fact]
+        [MeshImportFact]
         public void AMeshBecomesModelsWithTrianglesAndItsGroupsMaterials()
         {
             var materials = new ArrayList { "Rock" };
@@ -45,7 +46,7 @@ namespace Tests.NDO
             Assert.True(AssimpBinaryCreator.UvsInsideRange);
         }
 
-        [Fact]
+        [MeshImportFact]
         public void AMeshWithoutUVsOrWithANamelessGroupIsRefused()
         {
             var materials = new ArrayList();
@@ -53,6 +54,16 @@ namespace Tests.NDO
                 AssimpBinaryCreator.CreateScene(Mesh("v 0 0 0\nv 1 0 0\nv 1 1 0\ng Rock\nf 1 2 3\n"), ref materials));
             Assert.Throws<AssimpBinaryCreatorWarningException>(() =>
                 AssimpBinaryCreator.CreateScene(Mesh(Quad + "g 123\nf 1/1/1 2/2/1 3/3/1\n"), ref materials));
+        }
+    }
+
+    /// <summary>A fact that is skipped on Linux on Arm, where the mesh import cannot run.</summary>
+    public sealed class MeshImportFactAttribute : FactAttribute
+    {
+        public MeshImportFactAttribute()
+        {
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux) && (RuntimeInformation.OSArchitecture == Architecture.Arm || RuntimeInformation.OSArchitecture == Architecture.Arm64))
+                Skip = "AssimpNet 4.1.0 holds no native library for Linux on Arm, so the mesh import cannot run here.";
         }
     }
 }
