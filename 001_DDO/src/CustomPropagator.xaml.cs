@@ -43,7 +43,7 @@ namespace DDO
                     {
                         continue;
                     }
-                    string target = baseDocument.Replace("MAP", (string)box.Content);
+                    string target = DDOStyles.GetMapDocument(baseDocument, (string)box.Content);
                     // The target has to be open to receive the copy; opening it brings it to the
                     // front, so the source comes back before the copy is made.
                     PhotoshopCustomFunctions.OpenByName(target, false);

@@ -389,8 +389,11 @@ namespace DDO
             
                     // Only map documents named "<name> [<type>]" go on; any other document leaves
                     // before a script is sent.
-                    if(!file.Contains(" ["))
+                    if(!file.Contains(" [")) {
+                        ((dynamic)Application.Current.MainWindow).m_dDo.ClearLayerList();
+                        ((dynamic)Application.Current.MainWindow).m_dDo.ForcePopulateLayerExplorer();
                         return;
+                    }
 
                     // Cut the name at the type location
                     file = file.Substring(0, file.LastIndexOf(" ["));
@@ -408,9 +411,9 @@ namespace DDO
                     // batch ends.
                     foreach(string type in allTypes) 
                         if(type != activeType)
-                            exportJSXString += " openDocument('" + basedocument.Replace("MAP", type) + "'); " + moveJSXString;
+                            exportJSXString += " openDocument('" + ToScriptString(GetMapDocument(basedocument, type)) + "'); " + moveJSXString;
                     
-                    exportJSXString += " openDocument('" + basedocument.Replace("MAP", activeType) + "'); ";
+                    exportJSXString += " openDocument('" + ToScriptString(GetMapDocument(basedocument, activeType)) + "'); ";
                     if(UILibrary.Properties.Settings.Default.RedrawOnTweak && UILibrary.Properties.Settings.Default.PreviewerIsVisible && Keyboard.Modifiers != ModifierKeys.Alt) { 
                         exportJSXString += "BatchLoadImpulse();\n";
                     }
@@ -453,6 +456,16 @@ namespace DDO
                 return value;
             return value.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"")
                 .Replace("\r", "\\r").Replace("\n", "\\n").Replace("\u2028", "\\u2028").Replace("\u2029", "\\u2029");
+        }
+        /// <summary>
+        /// Swaps only the last " [MAP]" placeholder for the given type.
+        /// </summary>
+        internal static string GetMapDocument(string basedocument, string type)
+        {
+            int index = basedocument.LastIndexOf(" [MAP]");
+            if (index == -1)
+                return basedocument.Replace("MAP", type);
+            return basedocument.Substring(0, index) + " [" + type + "]" + basedocument.Substring(index + 6);
         }
         private void Group_Click(object sender, RoutedEventArgs e)
         {
@@ -502,7 +515,7 @@ namespace DDO
                     foreach(string type in allTypes) 
                         if(type != activeType) {
                             if(type.Contains("Albedo") || type.Contains("Gloss") || type.Contains("Specular")) {
-                                CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "openDocument('" + basedocument.Replace("MAP", type).Replace("\\", "/") + "');", true, false);
+                                CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "openDocument('" + ToScriptString(GetMapDocument(basedocument, type).Replace("\\", "/")) + "');", true, false);
                                 // The layer list is refreshed for each opened document before
                                 // picking there.
                                 window.ForcePopulateLayerExplorer();
@@ -510,7 +523,7 @@ namespace DDO
                             }
                         }
 
-                    CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "openDocument('" + basedocument.Replace("MAP", activeType).Replace("\\", "/") + "');", true, false);
+                    CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "openDocument('" + ToScriptString(GetMapDocument(basedocument, activeType).Replace("\\", "/")) + "');", true, false);
                     window.ForcePopulateLayerExplorer();
                 }
                 else
@@ -937,6 +950,7 @@ namespace DDO
             try
             {
                 ExportIfCrossApp(true);
+                System.Windows.Threading.Dispatcher.CurrentDispatcher.BeginInvokeShutdown(System.Windows.Threading.DispatcherPriority.Background);
                 System.Windows.Threading.Dispatcher.Run();
             }
             catch(Exception)
@@ -1016,7 +1030,7 @@ namespace DDO
             XmlDocument xDoc = new XmlDocument();
             xDoc.InnerXml = File.ReadAllText(path);
             XmlNode physical = xDoc.GetElementsByTagName("PhysicalIDs")[0];
-            foreach(XmlNode physicalNode in physical.ChildNodes)
+            foreach(XmlNode physicalNode in physical.ChildNodes.Cast<XmlNode>().ToList())
                 if(physicalNode.InnerText == colorNode.InnerText)
                     physical.RemoveChild(physicalNode);
             colorNode.ParentNode.RemoveChild(colorNode);
@@ -1388,7 +1402,7 @@ namespace DDO
             string path = SolvePath();
             if (path == null)
                 return;
-            string outputPath = "'" + path + "'";
+            string outputPath = "'" + ToScriptString(path) + "'";
 
             string bitDepth = "'" + Properties.Settings.Default.BitDepth + "'";
             // The percent sign is dropped, so "50%" is passed as the number 50.
@@ -1433,7 +1447,7 @@ namespace DDO
             string path = SolvePath();
             if (path == null)
                 return;
-            string outputPath = "'" + path + "'";
+            string outputPath = "'" + ToScriptString(path) + "'";
             string level = _activeOnly ? "true" : "false";
 
             string bitDepth = "'" + Properties.Settings.Default.BitDepth + "'";
@@ -1523,12 +1537,12 @@ namespace DDO
                 }
                 foreach (string type in otherMaps)
                     if(type != curType)
-                        otherMapsJS += " open(File('" + basedocument.Replace("MAP", type) + "')); ";
+                        otherMapsJS += " open(File('" + ToScriptString(GetMapDocument(basedocument, type)) + "')); ";
                 
                 // The script paths use forward slashes; "C:\Proj" becomes "C:/Proj".
                 directory = directory.Replace("\\", "/");
-                otherMapsJS = " open(File('" + directory + "/" + filenometa + "_Mask" + extension + "')); open(File('" + directory + "/" + filenometa + "_IDs" + extension + "')); " + otherMapsJS;
-                otherMapsJS += " open(File('" + basedocument.Replace("MAP", curType) + "')); ";
+                otherMapsJS = " open(File('" + ToScriptString(directory + "/" + filenometa + "_Mask" + extension) + "')); open(File('" + ToScriptString(directory + "/" + filenometa + "_IDs" + extension) + "')); " + otherMapsJS;
+                otherMapsJS += " open(File('" + ToScriptString(GetMapDocument(basedocument, curType)) + "')); ";
                 if (runInvisible)
                     CommonFunctions.RunInvisibleJSXInstruction("#include funcLib/BaseFunctions.jsx", "CloseSaveAllMaterials(" + saveProject.ToString().ToLower() + ", true);", true, true, true, (saveProject ? "Saving & Closing..." : "Closing..."), 30);
                 else
