@@ -34,6 +34,10 @@ namespace DDO
                         int currentId = parentId;
                         int currentIndex = PhotoshopCustomFunctions.GetItemIndexByLayerID(parentId);
                         parentId = PhotoshopCustomFunctions.GetParentIDFromID(currentId, PhotoshopCustomFunctions.GetLayerType(currentIndex, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionStart");
+                        if (parentId == currentId)
+                        {
+                            break;
+                        }
                     }
 
                     // Opening the copy changes the active document, so the layer ID, index and
@@ -87,10 +91,9 @@ namespace DDO
                     handler.parent = this;
                     handler.mapName = Path.GetFileNameWithoutExtension(ry.file);
                     // For "Rock[Normal].psd" this yields "Normal". Without "[" the whole name is
-                    // kept; without "]" Substring throws an ArgumentOutOfRangeException, which the
-                    // COMException handler does not catch.
+                    // kept; without "]" everything after "[" is kept.
                     handler.mapName = handler.mapName.Substring(handler.mapName.LastIndexOf("[") + 1);
-                    handler.mapName = handler.mapName.Substring(0, handler.mapName.LastIndexOf("]"));
+                    handler.mapName = handler.mapName.Substring(0, handler.mapName.LastIndexOf("]") >= 0 ? handler.mapName.LastIndexOf("]") : handler.mapName.Length);
                     RadioButton mapButton = ry.parent.sa.window.CreateMapRadioButton(handler.mapName);
                     if (Path.GetFileName(ry.file) == ry.parent.sa.documentName)
                     {

@@ -663,16 +663,16 @@ namespace DDO
                 //Create our Layer Tree
                 ArrayList layerTree = new ArrayList();
 
-                // Walks upward from the active layer until its parent is the document or -1. The
-                // ID reached at that point is appended after the loop and the list is then
-                // reversed, so it runs from the outermost group inward.
+                // Walks upward from the active layer until its parent is the document, -1 or the
+                // layer itself. The ID reached at that point is appended after the loop and the
+                // list is then reversed, so it runs from the outermost group inward.
                 while (true)
                 {
                     int activeItemID = needActiveID;
                     int activeItemIndex2 = PhotoshopCustomFunctions.GetItemIndexByLayerID(needActiveID);
                     bool activeItemIsGroup = PhotoshopCustomFunctions.GetLayerType(activeItemIndex2, (int)EvvezoPSWrapper.App.StringIDToTypeID("layerSection")) == "layerSectionStart";
                     needParentID = PhotoshopCustomFunctions.GetParentIDFromID(activeItemID, activeItemIsGroup);
-                    if (needParentID == documentID || needParentID == -1)
+                    if (needParentID == documentID || needParentID == -1 || needParentID == needActiveID)
                     {
                         layerParentIDForLoop = needActiveID;
                         break;
@@ -733,7 +733,7 @@ namespace DDO
                     // extension: "Rock [Normal].psd" gives "Normal".
                     String selectedMapTypeName = Path.GetFileNameWithoutExtension(documentName);
                     selectedMapTypeName = selectedMapTypeName.Substring(selectedMapTypeName.LastIndexOf("[") + 1);
-                    selectedMapTypeName = selectedMapTypeName.Substring(0, selectedMapTypeName.LastIndexOf("]"));
+                    selectedMapTypeName = selectedMapTypeName.Substring(0, selectedMapTypeName.LastIndexOf("]") >= 0 ? selectedMapTypeName.LastIndexOf("]") : selectedMapTypeName.Length);
 
                     MapComponents.Dispatcher.Invoke((Action)delegate {
                         foreach (RadioButton setChild in MapComponents.Children)
