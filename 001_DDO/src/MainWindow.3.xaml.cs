@@ -41,9 +41,19 @@ namespace DDO
                         string filePathToDelete = EvvezoPSWrapper.App.ActiveDocument.FullName;
                         EvvezoPSWrapper.App.ActiveDocument.Close(1);
                         
-                        // If this throws, the outer catch swallows it and the preview prompt and
-                        // UI refresh are skipped.
-                        File.Delete(filePathToDelete);
+                        // If the delete fails, the user is told and the UI refreshed; the preview
+                        // prompt is skipped.
+                        try
+                        {
+                            File.Delete(filePathToDelete);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(this, ex.Message, title1, MessageBoxButton.OK, MessageBoxImage.Error);
+                            PopulateMaps();
+                            PopulateUI();
+                            break;
+                        }
                         
                         msg1 = "Do you want to clear this map from 3DO?";
                         title1 = "Clear 3DO";
@@ -195,9 +205,9 @@ namespace DDO
 
             String SaveFolder = UILibrary.Properties.Settings.Default.SharedFolder + "\\presets\\Smart Materials\\Custom\\";
             String FileName = layer.DisplayName; 
-            if(File.Exists(SaveFolder + layer.MaterialID))
+            if(Directory.Exists(SaveFolder + layer.MaterialID))
             {
-                SaveFolder += layer.MaterialID;
+                SaveFolder += layer.MaterialID + "\\";
             }
             
 
@@ -231,7 +241,7 @@ namespace DDO
                 // afterwards.
                 bool previewerVisible = UILibrary.Properties.Settings.Default.PreviewerIsVisible;
                 CommonFunctions.KillAllPreviewerInstances();
-                CommonFunctions.RunInvisibleJSXInstruction("GenerateEverything.jsx", "SaveSmartMaterialPresetAndThumb('" + CommonFunctions.FixPath(filename) + "', true, false);", true, false, false, "Saving...", 30);
+                CommonFunctions.RunInvisibleJSXInstruction("GenerateEverything.jsx", "SaveSmartMaterialPresetAndThumb('" + EscapeJsxString(CommonFunctions.FixPath(filename)) + "', true, false);", true, false, false, "Saving...", 30);
                     CommonFunctions.SaveThumb("renderthumb", CommonFunctions.FixPath(Path.GetDirectoryName(dialog.FileName)), Path.GetFileNameWithoutExtension(dialog.FileName));
 
                 // This is resolved at run time; it throws if the current main window has no
@@ -267,7 +277,7 @@ namespace DDO
                 if (fbd.ShowDialog().ToString() == "OK")
                 {
                     // Backslashes become forward slashes inside the quoted script argument.
-                    CommonFunctions.RunInvisibleJSXInstruction("#include GenerateEverything.jsx", "SaveAllAs('" + fbd.SelectedPath.Replace("\\", "/") + "');", true, false, false, "Saving as...", 30);
+                    CommonFunctions.RunInvisibleJSXInstruction("#include GenerateEverything.jsx", "SaveAllAs('" + EscapeJsxString(fbd.SelectedPath.Replace("\\", "/")) + "');", true, false, false, "Saving as...", 30);
                     CommonFunctions.Alert("Done!", "Project successfully saved to new location.");
                 }
             }
@@ -295,7 +305,7 @@ namespace DDO
             if (res == MessageBoxResult.Cancel || res == MessageBoxResult.No) return;
             // Redraw is passed only when all three flags are true. The bools are lowercased so the
             // script receives "true" or "false".
-            CommonFunctions.RunInvisibleJSXInstruction("GenerateEverything.jsx", "DeleteCurrentLayer(" + (UILibrary.Properties.Settings.Default.RedrawOnTweak & UILibrary.Properties.Settings.Default.PreviewerIsVisible & redraw).ToString().ToLower() + ", '" + Properties.Settings.Default.ActiveLayer + "', " + (Is3DPaintMode()).ToString().ToLower() + ");", true, false, false, "Cleaning...", 30);
+            CommonFunctions.RunInvisibleJSXInstruction("GenerateEverything.jsx", "DeleteCurrentLayer(" + (UILibrary.Properties.Settings.Default.RedrawOnTweak & UILibrary.Properties.Settings.Default.PreviewerIsVisible & redraw).ToString().ToLower() + ", '" + EscapeJsxString(Properties.Settings.Default.ActiveLayer) + "', " + (Is3DPaintMode()).ToString().ToLower() + ");", true, false, false, "Cleaning...", 30);
 
             // The list is cleared before PopulateUI so the deleted layer does not remain, and the
             // export runs on the refreshed state.
