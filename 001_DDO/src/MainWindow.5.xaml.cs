@@ -125,7 +125,7 @@ namespace DDO
 
             // The redraw flag is true only when RedrawOnTweak and PreviewerIsVisible are both set
             // and Alt is not held on its own. Alt+Shift does not suppress the redraw.
-            CommonFunctions.RunInvisibleJSXInstruction("#include GenerateEverything.jsx", "IDFromActiveLayer('" + idPath + "', \"" + type + "\", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + ", " + DDO.Properties.Settings.Default.Is3DPaintMode.ToString().ToLower() + ", '" + DDO.Properties.Settings.Default.ActiveLayer + "');", waitTillComplete: true, addDocSuspendWrapper: false, disableFlags: false, 
+            CommonFunctions.RunInvisibleJSXInstruction("#include GenerateEverything.jsx", "IDFromActiveLayer('" + EscapeJsx(idPath) + "', \"" + type + "\", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + ", " + DDO.Properties.Settings.Default.Is3DPaintMode.ToString().ToLower() + ", '" + EscapeJsx(DDO.Properties.Settings.Default.ActiveLayer) + "');", waitTillComplete: true, addDocSuspendWrapper: false, disableFlags: false, 
                 message: "Creating...", messageWidth: 30); // Activelayer IS supposed to have single quotation; references functions for 3D paint
             DDOStyles.ExportIfCrossApp(false);
             PopulateUI();
@@ -190,7 +190,7 @@ namespace DDO
             // The script function name is assembled from parts. Example: with function "Opacity"
             // in 3D paint mode, the call is setOpacityByNameAndPropagateMap3D('name', 50, true,
             // 'active', false). Only 3D mode adds the last two arguments.
-            CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "set" + function + "ByNameAndPropagateMap" + (DDO.Properties.Settings.Default.Is3DPaintMode ? "3D" : "") + "('" + EscapeJsx(name) + "', " + value + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + (DDO.Properties.Settings.Default.Is3DPaintMode ? ", '" + DDO.Properties.Settings.Default.ActiveLayer + "', " + isActiveLayer.ToString().ToLower() : "") + ");", waitTillComplete: true, addDocSuspendWrapper: false);
+            CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "set" + function + "ByNameAndPropagateMap" + (DDO.Properties.Settings.Default.Is3DPaintMode ? "3D" : "") + "('" + EscapeJsx(name) + "', " + value + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + (DDO.Properties.Settings.Default.Is3DPaintMode ? ", '" + EscapeJsx(DDO.Properties.Settings.Default.ActiveLayer) + "', " + isActiveLayer.ToString().ToLower() : "") + ");", waitTillComplete: true, addDocSuspendWrapper: false);
             DDOStyles.ExportIfCrossApp(true);
         }
 
@@ -221,7 +221,7 @@ namespace DDO
                 string check3DPaint = "null";
                 // The typed value goes in the density slot of SwitchTexture. useRes is passed as
                 // the quoted string 'null', while check3DPaint is passed as a bare null.
-                CommonFunctions.RunInvisibleJSXInstruction("GenerateEverything.jsx", "SwitchTexture('" + materialID + "', " + value + ", " + rot + ", " + OfX + ", " + OfY + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + ", '" + useRes + "', " + check3DPaint + ", false, true, " + DDO.Properties.Settings.Default.Is3DPaintMode.ToString().ToLower() + ", '" + DDO.Properties.Settings.Default.ActiveLayer + "');", waitTillComplete: true, addDocSuspendWrapper: false, disableFlags: false,
+                CommonFunctions.RunInvisibleJSXInstruction("GenerateEverything.jsx", "SwitchTexture('" + EscapeJsx(materialID) + "', " + value + ", " + rot + ", " + OfX + ", " + OfY + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + ", '" + useRes + "', " + check3DPaint + ", false, true, " + DDO.Properties.Settings.Default.Is3DPaintMode.ToString().ToLower() + ", '" + EscapeJsx(DDO.Properties.Settings.Default.ActiveLayer) + "');", waitTillComplete: true, addDocSuspendWrapper: false, disableFlags: false,
                     message: "Creating...", messageWidth: 30);
                 DDOStyles.ExportIfCrossApp(false);
             }
@@ -248,13 +248,13 @@ namespace DDO
             bool isActiveLayer = ((sender2.DataContext as Layer).Name == DDO.Properties.Settings.Default.ActiveLayer);
             if (isMultiProps)
             {
-                CommonFunctions.RunInvisibleJSXInstruction("#include funcLib/BaseFunctions.jsx", "setOpacityByNameAndPropagateMap" + (isMultiProps ? "Multi" : "") + (DDO.Properties.Settings.Default.Is3DPaintMode ? "3D" : "") + "('" + EscapeJsx((sender2.DataContext as Layer).Name) + "', " + sender2.Value + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + (DDO.Properties.Settings.Default.Is3DPaintMode ? ", '" + DDO.Properties.Settings.Default.ActiveLayer + "', " + isActiveLayer.ToString().ToLower() : "") + ");", waitTillComplete: true,
+                CommonFunctions.RunInvisibleJSXInstruction("#include funcLib/BaseFunctions.jsx", "setOpacityByNameAndPropagateMap" + (isMultiProps ? "Multi" : "") + (DDO.Properties.Settings.Default.Is3DPaintMode ? "3D" : "") + "('" + EscapeJsx((sender2.DataContext as Layer).Name) + "', " + sender2.Value + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + (DDO.Properties.Settings.Default.Is3DPaintMode ? ", '" + EscapeJsx(DDO.Properties.Settings.Default.ActiveLayer) + "', " + isActiveLayer.ToString().ToLower() : "") + ");", waitTillComplete: true,
                     addDocSuspendWrapper: false, disableFlags: false,
                     message: "Refreshing...", messageWidth: 30);
             }
             else
             {
-                CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "setOpacityByNameAndPropagateMap" + (isMultiProps ? "Multi" : "") + (DDO.Properties.Settings.Default.Is3DPaintMode ? "3D" : "") + "('" + EscapeJsx((sender2.DataContext as Layer).Name) + "', " + sender2.Value + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + (DDO.Properties.Settings.Default.Is3DPaintMode ? ", '" + DDO.Properties.Settings.Default.ActiveLayer + "', " + isActiveLayer.ToString().ToLower() : "") + ");", waitTillComplete: false, addDocSuspendWrapper: false);
+                CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "setOpacityByNameAndPropagateMap" + (isMultiProps ? "Multi" : "") + (DDO.Properties.Settings.Default.Is3DPaintMode ? "3D" : "") + "('" + EscapeJsx((sender2.DataContext as Layer).Name) + "', " + sender2.Value + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + (DDO.Properties.Settings.Default.Is3DPaintMode ? ", '" + EscapeJsx(DDO.Properties.Settings.Default.ActiveLayer) + "', " + isActiveLayer.ToString().ToLower() : "") + ");", waitTillComplete: false, addDocSuspendWrapper: false);
             }
             DDOStyles.ExportIfCrossApp(!isMultiProps);
         }
@@ -269,7 +269,7 @@ namespace DDO
             string materialID = l.MaterialID;
             string useRes = "null";
             string check3DPaint = "null";
-            CommonFunctions.RunInvisibleJSXInstruction("GenerateEverything.jsx", "SwitchTexture('" + materialID + "', " + density + ", " + rot + ", " + OfX + ", " + OfY + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + ", '" + useRes + "', " + check3DPaint + ", false, true, " + DDO.Properties.Settings.Default.Is3DPaintMode.ToString().ToLower() + ", '" + DDO.Properties.Settings.Default.ActiveLayer + "');", waitTillComplete: true, addDocSuspendWrapper: false, disableFlags: false,
+            CommonFunctions.RunInvisibleJSXInstruction("GenerateEverything.jsx", "SwitchTexture('" + EscapeJsx(materialID) + "', " + density + ", " + rot + ", " + OfX + ", " + OfY + ", " + (Settings.Default.RedrawOnTweak && Settings.Default.PreviewerIsVisible && !(Keyboard.Modifiers == ModifierKeys.Alt)).ToString().ToLower() + ", '" + useRes + "', " + check3DPaint + ", false, true, " + DDO.Properties.Settings.Default.Is3DPaintMode.ToString().ToLower() + ", '" + EscapeJsx(DDO.Properties.Settings.Default.ActiveLayer) + "');", waitTillComplete: true, addDocSuspendWrapper: false, disableFlags: false,
                 message: "Refreshing...", messageWidth: 30);
             DDOStyles.ExportIfCrossApp(false);
         }
