@@ -146,15 +146,18 @@ namespace DDO
                                 // The file holds four lines: a colour in HTML form, then three
                                 // flags. Only the exact text "true" sets a flag; anything else,
                                 // including a missing line, counts as false.
-                                TextReader tr = new StreamReader(colorSelectionPath);
-                                
+                                string hex;
+                                bool isMaterialIDs, zoomToSelectedIDs, variationSearch;
+                                using (TextReader tr = new StreamReader(colorSelectionPath))
+                                {
                                 // Picked colours are brightened with gamma 1.1 before lookup, and
                                 // the "#" is dropped because the lookups add their own prefix.
-                                var hex = GetGammaCorrectedHex(tr.ReadLine(), 1.1).Replace("#", "");
-                                var isMaterialIDs = tr.ReadLine() == "true";
-                                var zoomToSelectedIDs = tr.ReadLine() == "true";
-                                var variationSearch = tr.ReadLine() == "true";
+                                hex = GetGammaCorrectedHex(tr.ReadLine(), 1.1).Replace("#", "");
+                                isMaterialIDs = tr.ReadLine() == "true";
+                                zoomToSelectedIDs = tr.ReadLine() == "true";
+                                variationSearch = tr.ReadLine() == "true";
                                 tr.Close();
+                                }
                                 
                                 //if material id pipeline, then we look up the material of the currently selected color
                                 if ((isMaterialIDs && variationSearch) || isMaterialIDs)
