@@ -104,9 +104,10 @@ namespace DDO
                 if (attr != null)
                 {
                     attr.Value = p;
-                    StreamWriter w = new StreamWriter(file);
-                    w.Write(doc2.OuterXml);
-                    w.Close();
+                    using (StreamWriter w = new StreamWriter(file))
+                    {
+                        w.Write(doc2.OuterXml);
+                    }
 
                 }
             }

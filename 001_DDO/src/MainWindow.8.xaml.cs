@@ -62,7 +62,7 @@ namespace DDO
                     XmlDocument importantData = new XmlDocument();
                     importantData.InnerXml = File.ReadAllText(folderPath);
                     // The Mesh attribute is read from the root element. If it is missing, this
-                    // throws and the outer catch ends the handler silently.
+                    // throws and the outer catch ends the handler with an alert.
                     var mesh = importantData.FirstChild.Attributes["Mesh"].Value;
                     if (!File.Exists(mesh))
                     {
@@ -121,17 +121,20 @@ namespace DDO
                             // Project.xml records the full path of the chosen source file, not the
                             // copy in the previewer folder.
                             importantData.FirstChild.Attributes["Mesh"].Value = Path.GetFullPath(filename);
-                            StreamWriter writer = new StreamWriter(folderPath);
-                            writer.Write(importantData.OuterXml);
-                            writer.Close();
+                            using (StreamWriter writer = new StreamWriter(folderPath))
+                            {
+                                writer.Write(importantData.OuterXml);
+                                writer.Close();
+                            }
                         }
                     }                    
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // Any failure aborts without notice. If it happens after the copy, Project.xml may
+                // Any failure aborts with an alert. If it happens after the copy, Project.xml may
                 // still point at the previous mesh.
+                CommonFunctions.Alert("Reimport failed", ex.Message);
                 return;
             }
         } 
@@ -203,7 +206,7 @@ namespace DDO
             bool active = target.Name == Properties.Settings.Default.ActiveLayer;
             // In 3D paint mode, the function name gets a "3D" suffix, and the active layer name
             // plus whether the target is that layer are appended.
-            CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "setGraySolidByNameAndPropagateMap" + (Properties.Settings.Default.Is3DPaintMode? "3D" : "") + "('" + target.Name + "', " + val + ", " + ((UILibrary.Properties.Settings.Default.RedrawOnTweak && UILibrary.Properties.Settings.Default.PreviewerIsVisible && Keyboard.Modifiers != ModifierKeys.Alt).ToString().ToLower()) + (Properties.Settings.Default.Is3DPaintMode ? ", '" + Properties.Settings.Default.ActiveLayer + "', " + active.ToString().ToLower() : "") + ");", false, false);
+            CommonFunctions.RunJSXInstruction("#include funcLib/BaseFunctions.jsx", "setGraySolidByNameAndPropagateMap" + (Properties.Settings.Default.Is3DPaintMode? "3D" : "") + "('" + EscapeJsxString(target.Name) + "', " + val + ", " + ((UILibrary.Properties.Settings.Default.RedrawOnTweak && UILibrary.Properties.Settings.Default.PreviewerIsVisible && Keyboard.Modifiers != ModifierKeys.Alt).ToString().ToLower()) + (Properties.Settings.Default.Is3DPaintMode ? ", '" + EscapeJsxString(Properties.Settings.Default.ActiveLayer) + "', " + active.ToString().ToLower() : "") + ");", false, false);
             DDOStyles.ExportIfCrossApp(false);
         }
 
