@@ -14,6 +14,8 @@ namespace DDO
 	{
 		private sealed partial class dd
 		{
+			private static System.IO.FileSystemEventHandler m_ProjectChangedHandler;
+
 			/// <summary>
 			/// Load informations of all layers of the active document
 			/// </summary>
@@ -55,7 +57,10 @@ namespace DDO
 							td.m_ProjectWatcher.Path = Path.GetDirectoryName(scope.path);
 							td.m_ProjectWatcher.Filter = Path.GetFileName("Project.xml");
 							td.m_ProjectWatcher.EnableRaisingEvents = true;
-							td.m_ProjectWatcher.Changed += new System.IO.FileSystemEventHandler(scope.ti);
+							if (m_ProjectChangedHandler != null)
+								td.m_ProjectWatcher.Changed -= m_ProjectChangedHandler;
+							m_ProjectChangedHandler = new System.IO.FileSystemEventHandler(scope.ti);
+							td.m_ProjectWatcher.Changed += m_ProjectChangedHandler;
 							xmlDocument.InnerXml = File.ReadAllText(scope.path + "Project.xml");
 						}
 					}
