@@ -41,10 +41,10 @@ namespace NDO
             }
             catch (System.Runtime.InteropServices.COMException)
             {
-
+                throw;
             }
 
-            // If the make action throws, this is whichever layer was already active.
+            // The newly made layer is now the active layer.
             return App.ActiveDocument.ActiveLayer;
         }
     }
