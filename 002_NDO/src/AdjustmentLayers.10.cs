@@ -49,12 +49,11 @@ namespace NDO
 
             try
             {
-                // Automation errors are swallowed; if the make fails, the previously active layer
-                // is returned.
                 App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer, 3);
             }
             catch (System.Runtime.InteropServices.COMException)
             {
+                throw;
             }
 
             return App.ActiveDocument.ActiveLayer;

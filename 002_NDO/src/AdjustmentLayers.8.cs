@@ -42,9 +42,10 @@ namespace NDO
             }
             catch (COMException)
             {
+                throw;
             }
-            // If the make action throws a COMException it is swallowed, so this returns whichever
-            // layer was active before the call.
+            // If the make action throws a COMException it is passed on to the caller, so this only
+            // returns the layer made active by a successful make action.
             return App.ActiveDocument.ActiveLayer;
         }
     }
