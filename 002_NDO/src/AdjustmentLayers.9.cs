@@ -32,9 +32,9 @@ namespace NDO
             }
             catch (COMException)
             {
+                throw;
             }
-            // If the make action threw, this is whichever layer was active before the call, not a
-            // new threshold layer.
+            // The make action succeeded, so this is the new threshold layer.
             return App.ActiveDocument.ActiveLayer;
         }
     }
