@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml.Linq;
 using UILibrary;
 using System.Text;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
@@ -109,7 +110,7 @@ namespace NDO.AmbientOcclusion
                     string sId = (string)ShortGuid.NewGuid();
                     // double.Parse throws on a missing or non-numeric Distance or Blur, before any
                     // script is run.
-                    string aoProperties = "'" + sId + "'," + double.Parse((string)aoPreset.Element("Distance")) + "," + double.Parse((string)aoPreset.Element("Blur")) + ",'" + EscapeForNestedJSString((string)aoPreset.Element("Curve")) + @"'";
+                    string aoProperties = "'" + sId + "'," + double.Parse((string)aoPreset.Element("Distance"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + "," + double.Parse((string)aoPreset.Element("Blur"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + ",'" + EscapeForNestedJSString((string)aoPreset.Element("Curve")) + @"'";
                     string aoName = EscapeForNestedJSString((string)aoPreset.Element("Name"));
                     if (i == 0)
                     {
@@ -167,7 +168,7 @@ namespace NDO.AmbientOcclusion
                     // SetBlendMode acts on the targeted layer, so it relies on activeLayer being
                     // selected at this point.
                     aoLayers += @"
-                            activeLayer.opacity = " + double.Parse((string)aoPreset.Element("Opacity")) + @";
+                            activeLayer.opacity = " + double.Parse((string)aoPreset.Element("Opacity"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + @";
                             SetBlendMode('" + EscapeForNestedJSString((string)aoPreset.Element("Blend")) + @"');
                         ";
                     i++;

@@ -99,15 +99,15 @@ namespace NDO.AmbientOcclusion
 
         /// <summary>
         /// A missing Blend, Opacity, Distance or Blur element makes the parse throw. Numbers are
-        /// parsed with the current culture, and Blend ignores case.
+        /// parsed with the invariant culture, and Blend ignores case.
         /// </summary>
         private void SetAOProperties(XElement _xElement)
         {
             m_Name = (string)_xElement.Element("Name");
             m_Blend = (EPsBlendMode)Enum.Parse(typeof(EPsBlendMode), (string)_xElement.Element("Blend"), true);
-            m_Opacity = double.Parse((string)_xElement.Element("Opacity"));
-            m_Distance = double.Parse((string)_xElement.Element("Distance"));
-            m_Blur = double.Parse((string)_xElement.Element("Blur"));
+            m_Opacity = double.Parse((string)_xElement.Element("Opacity"), System.Globalization.CultureInfo.InvariantCulture);
+            m_Distance = double.Parse((string)_xElement.Element("Distance"), System.Globalization.CultureInfo.InvariantCulture);
+            m_Blur = double.Parse((string)_xElement.Element("Blur"), System.Globalization.CultureInfo.InvariantCulture);
             m_Curve = (string)_xElement.Element("Curve");
         }        
     }
