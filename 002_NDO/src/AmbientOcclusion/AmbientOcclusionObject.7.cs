@@ -44,8 +44,8 @@ namespace NDO.AmbientOcclusion
         {
             get
             {
-                // Without a group this returns normal blend, not the stored m_Blend.
-                return m_AOLayerSet != null ? (EPsBlendMode)m_AOLayerSet.BlendMode : EPsBlendMode.psNormalBlend;
+                // Without a group this returns the stored m_Blend, or normal blend until one is set.
+                return m_AOLayerSet != null ? (EPsBlendMode)m_AOLayerSet.BlendMode : m_Blend is EPsBlendMode ? (EPsBlendMode)m_Blend : EPsBlendMode.psNormalBlend;
             }
             set
             {
