@@ -33,6 +33,8 @@ namespace AssimpToBinary
         public static GameScene CreateScene(string fileName, ref System.Collections.ArrayList materialList)
         {
             AssimpContext importer = new AssimpContext();
+            try
+            {
             // With the preset's large-mesh splitting, meshes above these vertex or triangle counts
             // are split into several meshes.
             importer.SetConfig(new MeshVertexLimitConfig(35000));
@@ -65,15 +67,20 @@ namespace AssimpToBinary
                 });
 
                 logStream.Attach();
+                try
+                {
 
                 // Converts to left-handed coordinates and flips the winding so front faces stay
                 // front-facing after the handedness change.
                 scene = importer.ImportFile(fileName, PostProcessPreset.TargetRealTimeMaximumQuality |
                     PostProcessSteps.MakeLeftHanded | PostProcessSteps.FlipWindingOrder);
-
+                }
+                finally
+                {
                 // Detached before the writer is disposed so the callback never writes to a closed
                 // stream.
                 logStream.Detach();
+                }
             }
 
             System.Console.WriteLine(BINARY_FORMAT);
@@ -83,8 +90,11 @@ namespace AssimpToBinary
             // Cleared so a group name from a previous import cannot carry over.
             currentGroupName = string.Empty;
             CopyNodesWithMeshes(scene.RootNode, ref scene, ref materialList);
-            
-            importer.Dispose();
+            }
+            finally
+            {
+                importer.Dispose();
+            }
 
             return sceneToExport;
 
@@ -181,13 +191,13 @@ namespace AssimpToBinary
 
             groupName = Regex.Replace(groupName, "[^0-9a-zA-Z _]+", "");
 
-            // ArrayList.Contains uses string equality, so "Rock" and "rock" are both added.
-            if (!materialList.Contains(groupName))
-                materialList.Add(groupName);
-
             // Example: "g 123" is cleaned down to "" and rejected.
             if (groupName == "")
                 throw new AssimpBinaryCreatorWarningException("The mesh group name \"" + tempGName + "\" is not accepted. Please give this mesh group a proper name and try again!");
+
+            // ArrayList.Contains uses string equality, so "Rock" and "rock" are both added.
+            if (!materialList.Contains(groupName))
+                materialList.Add(groupName);
         }
     }
 
