@@ -36,6 +36,11 @@ namespace NDO
         {
             if (!this.m_Canceled)
             {
+                if (e.Error != null)
+                {
+                    this.StatusText.Text = "Download failed: " + e.Error.Message;
+                    return;
+                }
                 try
                 {
                     Process.Start(this.FileDestination);
