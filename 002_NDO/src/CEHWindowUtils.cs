@@ -229,6 +229,10 @@ namespace NDO
                 return false;
 
             }
+            finally
+            {
+                Key.Close();
+            }
         }
         //
         // Returns bit depth of executable
