@@ -317,7 +317,7 @@ namespace NDO
                     var rootLayer = activeDocument.activeLayer;
                     rootLayer.opacity = 0;
                 
-                    var layerSet = GroupSelected('" + EscapeJSString(_name) + "', " + _opacity + ", '" + EscapeJSString(_blendMode) + @"');
+                    var layerSet = GroupSelected('" + EscapeJSString(_name) + "', " + _opacity.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", '" + EscapeJSString(_blendMode) + @"');
                 
                     activeDocument.activeLayer = rootLayer;
                     var frontLayer = Duplicate(4 + '" + _GUID + @"', 2);
