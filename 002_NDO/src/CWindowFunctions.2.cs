@@ -222,6 +222,7 @@ namespace NDO
          break;
         }
         case ERootType.DiffuseModifier:
+        case ERootType.SpecularModifier:
         {
          Properties.Settings.Default.LayerSetViewVisibility = true;
          break;
@@ -254,7 +255,7 @@ namespace NDO
           Properties.Settings.Default.PhotographOptionsViewVisibility = true;
           break;
          }
-         if(tOriginalType == ERootType.BevelWeight)
+         if(tOriginalType == ERootType.BevelWeight || tOriginalType == ERootType.BevelWeightModifier)
          {
           Properties.Settings.Default.NoBevelOptionsViewVisibility = true;
           break;
