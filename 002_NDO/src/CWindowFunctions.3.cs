@@ -30,9 +30,23 @@ namespace NDO
 
         public static void SelectLayerChild()
         {
-            // Indices are 1-based: this always picks the first set's first art layer, whatever is
-            // active.
-            EvvezoPSWrapper.App.ActiveDocument.ActiveLayer = EvvezoPSWrapper.App.ActiveDocument.LayerSets[1].ArtLayers[1];
+            // Indices are 1-based: this picks the first child of the active group, if any.
+            try
+            {
+                dynamic _active = EvvezoPSWrapper.App.ActiveDocument.ActiveLayer;
+                if (_active.Layers.Count > 0)
+                {
+                    EvvezoPSWrapper.App.ActiveDocument.ActiveLayer = _active.Layers[1];
+                }
+            }
+            catch (RuntimeBinderException)
+            {
+
+            }
+            catch (COMException)
+            {
+
+            }
         }
 
         public static void SelectPreviousLayer()
