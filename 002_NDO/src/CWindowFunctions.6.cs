@@ -195,10 +195,16 @@ aD.activeLayer.name = 'Sculpt Layer (Edgeless)';
                 bool prevsetting = Properties.Settings.Default.CreateInSculptMode;
                 Properties.Settings.Default.AutoCreateNormal = true;
                 Properties.Settings.Default.CreateInSculptMode = true;
-                new NormalObject(UILibrary.ERootType.Sculpt);
-                EvvezoPSWrapper.App.ActiveDocument.ActiveLayer = EvvezoPSWrapper.App.ActiveDocument.Layers[1];
-                Properties.Settings.Default.AutoCreateNormal = false;
-                Properties.Settings.Default.CreateInSculptMode = prevsetting;
+                try
+                {
+                    new NormalObject(UILibrary.ERootType.Sculpt);
+                    EvvezoPSWrapper.App.ActiveDocument.ActiveLayer = EvvezoPSWrapper.App.ActiveDocument.Layers[1];
+                }
+                finally
+                {
+                    Properties.Settings.Default.AutoCreateNormal = false;
+                    Properties.Settings.Default.CreateInSculptMode = prevsetting;
+                }
 
                 PhotoshopCustomFunctions.SelectTool("paintbrushTool");
                 System.Diagnostics.Process.Start(EvvezoPSWrapper.App.Path + "/Photoshop.exe");
