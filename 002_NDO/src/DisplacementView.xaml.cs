@@ -47,8 +47,8 @@ public partial class DisplacementView : UserControl
 
 	/// <summary>
 	/// Shifts the curve table left by the slider position and blends toward the next entry.
-	/// Example: value 50 with 9 items gives 100/9 = 11 (integer division), so position 4.545, index
-	/// 4, remainder 0.545. Gaussian slot 0 becomes 72 - (72 - 90) × 0.545 ≈ 82. The list must be
+	/// Example: value 50 with 9 items gives 100/9 ≈ 11.11 (fractional division), so position 4.5, index
+	/// 4, remainder 0.5. Gaussian slot 0 becomes 72 - (72 - 90) × 0.5 = 81. The list must be
 	/// non-empty (zero throws) and hold at most 9 items. Only the two listed curve names produce a
 	/// table.
 	/// </summary>
@@ -72,7 +72,7 @@ public partial class DisplacementView : UserControl
 			};
 			break;
 		}
-		double num = value / (double)(100 / count);
+		double num = value / (100.0 / count);
 		int num2 = int.Parse(Math.Floor(num).ToString());
 		double num3 = num - (double)num2;
 		// The table is overwritten in place. This is valid because each step reads only indices at
