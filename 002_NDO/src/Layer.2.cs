@@ -34,6 +34,7 @@ namespace NDO
             }
             catch (Exception e)
             {
+                return;
             }
 
             // Each block is caught separately, so a failed read does not stop the later steps.
