@@ -84,7 +84,7 @@ namespace NDO
             }
             catch (Exception exception)
             {
-                
+                MessageBox.Show(exception.Message);
             }
         }
       

@@ -253,7 +253,7 @@ namespace NDO
         }
         private void MenuItem_NewMultiLayer(object sender, MouseEventArgs e)
         {
-            // Any exception here is discarded, and the steps after the failing one are skipped.
+            // Any exception here is shown to the user, and the steps after the failing one are skipped.
             try
             {
                 new NormalObject();
@@ -265,7 +265,10 @@ namespace NDO
                 // Starts the host executable from its install path after the layer is made.
                 Process.Start(EvvezoPSWrapper.App.Path + "/Photoshop.exe");
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
 
         }
 
