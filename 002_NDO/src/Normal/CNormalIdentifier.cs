@@ -69,7 +69,7 @@ namespace NDO.Normal
                     {
                         var script = 
 @"
-var uid = '" + UID + @"';
+var uid = String.fromCharCode(" + string.Join(",", UID.Select(c => (int)c)) + @");
 var newuid = '" + newUIDString + @"';
 
 var layerSet = activeDocument.activeLayer;
