@@ -8,11 +8,11 @@ namespace NDO
             get
             {
                 // Reports the live mode from the linked layer; with no link it returns
-                // psNormalBlend whatever was last set.
+                // the value that was last set, or normal blend until one is set.
                 if (m_Normal != null)
                     return (EPsBlendMode)m_Normal.BlendMode;
                 else
-                    return EPsBlendMode.psNormalBlend;
+                    return m_Blend is EPsBlendMode ? (EPsBlendMode)m_Blend : EPsBlendMode.psNormalBlend;
             }
             set
             {
