@@ -50,6 +50,7 @@ namespace NDO
             SetDefaultProperties();
             // SetDefaultProperties must run first, because Generate reads m_EditMode and m_GUID.
             m_Normal = CMultiNormalGroup.Generate(m_EditMode, m_GUID);
+            m_IsMultiNormal = true;
             ApplyMultiNormalProperties();
         }
 
