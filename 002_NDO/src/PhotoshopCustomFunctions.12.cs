@@ -22,10 +22,9 @@ namespace NDO{
 			actionDescriptor.PutReference((int)App.StringIDToTypeID("from"), actionReference3);
 			actionDescriptor.PutString((int)App.StringIDToTypeID("name"), name);
 			try {
-				// Every COMException is swallowed, not only the duplicate-name cancel, so
-				// execution continues even when no path was made.
+				// Only the duplicate-name cancel is swallowed; any other COMException propagates.
 				App.ExecuteAction((int)App.StringIDToTypeID("make"), actionDescriptor, 3);
-			} catch (COMException) {
+			} catch (COMException e) when (unchecked((uint)e.ErrorCode) == 0x8007274C) {
 				// This is the only way to handle having the dialog shown if there's a duplicate path. >_<
 				// Pressing okay on the modal dialog results in a user cancelled editing an action error 8007274C
 			}
