@@ -47,9 +47,9 @@ namespace NDO
             }
             catch (COMException)
             {
-
+                throw;
             }
-            // A failed make is swallowed, so this may return a layer that already existed.
+            // A failed make propagates its COMException, so the layer returned here is the one just made.
             return App.ActiveDocument.ActiveLayer;
         }
     }
