@@ -304,7 +304,7 @@ namespace NDO
                         var hasMask = hasLayerMask();
                         if(hasMask) selectionFromMask();
 
-                        UngroupLayers();
+                        if(!UngroupLayers()) { if(hasMask) activeDocument.selection.deselect(); return _layerSet; }
                         var layerSet = GroupSelected(name, opacity, blendMode);
 
                         if(hasMask) maskFromSelection();

@@ -237,7 +237,7 @@ namespace NDO
                         var hasMask = hasLayerMask();
                         if(hasMask) selectionFromMask();
 
-                        UngroupLayers();
+                        if(!UngroupLayers()) { if(hasMask) activeDocument.selection.deselect(); return _layerSet; }
                         var layerSet = GroupSelected(name, opacity, blendMode);
 
                         if(hasMask) maskFromSelection();
@@ -621,7 +621,7 @@ namespace NDO
                         var hasMask = hasLayerMask();
                         if(hasMask) selectionFromMask();
 
-                        UngroupLayers();
+                        if(!UngroupLayers()) { if(hasMask) activeDocument.selection.deselect(); return _layerSet; }
                         var layerSet = GroupSelected(name, opacity, blendMode);
 
                         if(hasMask) maskFromSelection();

@@ -48,7 +48,8 @@ namespace NDO
             double opacity = _layerSet.Opacity;
             string mode = PhotoshopCustomFunctions.BlendModeEnumToStringID(_layerSet.BlendMode);
 
-            PhotoshopCustomFunctions.UngroupLayers();
+            if (!PhotoshopCustomFunctions.UngroupLayers())
+                return _layerSet;
 
             return (PhotoshopCustomFunctions.GroupSelected(name, opacity, mode));
         }
