@@ -31,7 +31,7 @@ namespace NDO
             desc8.PutInteger(App.CharIDToTypeID("DstB"), destBlackMin);
             desc8.PutInteger(App.CharIDToTypeID("Dstl"), destBlackMax);
             desc8.PutInteger(App.CharIDToTypeID("DstW"), destWhiteMin);
-            desc8.PutInteger(App.CharIDToTypeID("Dstt"), srcBlackMax);
+            desc8.PutInteger(App.CharIDToTypeID("Dstt"), desaturate);
             // The range object goes into a list under "blendRange", so one call sends exactly one
             // channel range.
             desc7.PutObject(App.StringIDToTypeID("blendRange"), desc8);

@@ -33,7 +33,7 @@ namespace UILibrary
             ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("DstB"), destBlackMin);
             ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Dstl"), destBlackMax);
             ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("DstW"), destWhiteMin);
-            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Dstt"), srcBlackMax);
+            ret.PutInteger(EvvezoPSWrapper.App.CharIDToTypeID("Dstt"), desaturate);
             // The range is wrapped in a list because "blendRange" holds a list of per-channel
             // entries.
             idGrp2.PutObject(EvvezoPSWrapper.App.StringIDToTypeID("blendRange"), ret);
