@@ -22,7 +22,7 @@ namespace NDO
             getActionReference.putEnumerated(_stringIdToTypeId, _stringIdToTypeId3, _stringIdToTypeId2);
 
             // Read the count back under the same key requested above.
-            int returnValue = App.GetInteger(App.ExecuteActionGet(getActionReference), (int)App.CharIDToTypeID("NmbL"));
+            int returnValue = App.ExecuteActionGet(getActionReference).GetInteger((int)App.CharIDToTypeID("NmbL"));
 
             return returnValue;
         }
