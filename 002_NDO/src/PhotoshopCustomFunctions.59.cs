@@ -30,7 +30,7 @@ namespace NDO
             // Looked up once here and passed into every GetLayerType call in the loop.
             int layerSectionId = (int)App.StringIDToTypeID("layerSection");
 
-            for (int i = startIndex; i < layerCount; i++)
+            for (int i = startIndex; i <= layerCount; i++)
             {
                 // layerSectionEnd entries are never added, so a group's name is listed once, at
                 // its opening entry.
