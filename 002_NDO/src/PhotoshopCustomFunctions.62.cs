@@ -59,9 +59,9 @@ namespace NDO
             // Every item starts from this document. After a normal map is made, it is replaced by
             // the normal result.
             var previewerFromDocName = UILibrary.EvvezoPSWrapper.App.ActiveDocument;
-            // Set only by the Cavity branch of "ConvertToN". The Cavity branches of "ConvertToD"
-            // and "ConvertToS" reuse it when "ConvertToN" is listed, so that item must come
-            // earlier in the list.
+            // Set by the Cavity and Height branches of "ConvertToN". The Cavity branches of
+            // "ConvertToD" and "ConvertToS" reuse it when "ConvertToN" is listed, so that item
+            // must come earlier in the list.
             dynamic documentBeforeChanges = null;
             foreach (String item in itemNames)
             {
@@ -92,6 +92,7 @@ namespace NDO
                         }
                         else if (inputType == "Height")
                         {
+                            documentBeforeChanges = UILibrary.EvvezoPSWrapper.App.ActiveDocument;
                             HeightToNormal();
                         }
                         Properties.Settings.Default.ShowBWDialog = ShowBWDialog;
@@ -130,11 +131,15 @@ namespace NDO
                         UILibrary.CommonFunctions.UpdatePreviewerFromActiveDocument("AO", true);
                         break;
                     case "ConvertToHAR":
-                        // Diffuse, specular and normal requests all build a height map on their
-                        // way. A separate height is made only when none of them is listed.
-                        if (!itemNames.Contains("ConvertToS") && !itemNames.Contains("ConvertToD") && !itemNames.Contains("ConvertToN"))
+                        // Diffuse and specular requests build a height map on their way. A
+                        // separate height is made only when neither of them is listed.
+                        if (!itemNames.Contains("ConvertToS") && !itemNames.Contains("ConvertToD"))
                         {
-                            if (inputType == "Cavity")
+                            if (documentBeforeChanges != null)
+                            {
+                                UILibrary.EvvezoPSWrapper.App.ActiveDocument = documentBeforeChanges;
+                            }
+                            else if (inputType == "Cavity")
                             {
                                 NDO.Height.HeightObject theHeightObject = new NDO.Height.HeightObject("Cavity", true, Properties.Settings.Default.SixteenBit, true,
                                     Properties.Settings.Default.TweakingCurve);
