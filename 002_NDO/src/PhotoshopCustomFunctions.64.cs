@@ -60,7 +60,7 @@ function heightToNormal()
 	selectChannel('RGB ');
 	height.name = 'Normal';
 
-    if(isResized) canvasSize(false, docHeight, docWidth, 'contrast', 'contrast', 'gray');
+    if(isResized) canvasSize(false, docWidth, docHeight, 'contrast', 'contrast', 'gray');
 }
 
 function canvasSize(relative, width, height, horizontal, vertical, canvasExtensionColorType) {
@@ -229,14 +229,14 @@ function emboss(angle, height, amount) {
         /// </summary>
         public static void DiffuseToSpecular() {
             // Every step acts on whichever layer is active. SelectLayerByName returns false for a
-            // missing name, and that result is ignored. If 'DIFFUSE', 'AO Depth' or 'Volume' is
-            // absent, the following rename, blend or opacity change lands on the previously active
-            // layer. Each new contrast layer becomes the active one, so the fill opacity and mask
+            // missing name, so the script first checks 'DIFFUSE', 'AO Depth' and 'Volume' and stops
+            // with an error before changing anything if one is absent.
+            // Each new contrast layer becomes the active one, so the fill opacity and mask
             // deletion after it apply to that layer, and the Blend If settings go to 'Edge
             // contrast'. SPECULAR is selected last so it is active when the script ends.
             string jsxScript = @"
 var aD = activeDocument;
-SelectLayerByName('DIFFUSE');
+if(!SelectLayerByName('AO Depth') || !SelectLayerByName('Volume') || !SelectLayerByName('DIFFUSE')) throw new Error('Expected layers DIFFUSE, AO Depth and Volume were not found');
 setName('SPECULAR');
 
 SelectLayerByName('AO Depth');
