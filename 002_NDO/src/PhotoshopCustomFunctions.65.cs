@@ -36,11 +36,11 @@ ao.isBackgroundLayer = false;
 setName('AO Depth');
 setBlend('multiply');
 
-aD.activeLayer = ao.duplicate(ao, ElementPlacement.PLACEAFTER);
+aD.activeLayer = ao.duplicate(ao, ElementPlacement.PLACEBEFORE);
 var vol = aD.activeLayer;
 setBlendAndOpacity('overlay', 50);
 setName('Volume');
-aD.activeLayer = vol.duplicate(vol, ElementPlacement.PLACEAFTER);
+aD.activeLayer = vol.duplicate(vol, ElementPlacement.PLACEBEFORE);
 var cav = aD.activeLayer
 setBlendAndOpacity('overlay', 100);
 setName('Cavity');
@@ -49,6 +49,7 @@ cav.applyHighPass(2);
 contrast(93);
 
 vol.applyHighPass(32);
+aD.activeLayer = vol;
 contrast(40);
 
 aD.bitsPerChannel = BitsPerChannelType.EIGHT;
