@@ -55,6 +55,7 @@ contrast(40);
 aD.bitsPerChannel = BitsPerChannelType.EIGHT;
 
 aD.activeLayer = ao;
+resetColors();
 photoCopy(24, 3);
 
 AddSolidColorLayer('Base color', 128, 128, 128);

@@ -350,7 +350,21 @@ function AddSolidColorLayer(name, r, g, b)
 DuplicateToNewDocument('first', 'Ambient Occlusion', true);
 activeDocument.bitsPerChannel = BitsPerChannelType.EIGHT;
 selectAllLayers();
+resetColors();
 photoCopy(24, 3);
+
+function resetColors()
+{
+    var id11998 = charIDToTypeID( 'Rset' );
+    var desc2816 = new ActionDescriptor();
+    var id11999 = charIDToTypeID( 'null' );
+    var ref2420 = new ActionReference();
+    var id12000 = charIDToTypeID( 'Clr ' );
+    var id12001 = charIDToTypeID( 'Clrs' );
+    ref2420.putProperty( id12000, id12001 );
+    desc2816.putReference( id11999, ref2420 );
+    executeAction( id11998, desc2816, DialogModes.NO );
+}
 
 function DuplicateToNewDocument(document, name, merged) {
 	var dsc1 = new ActionDescriptor();
@@ -417,7 +431,7 @@ function selectAllLayers()
             // are passed to the filter as a whole. Each child is set to multiply before it is
             // filtered. After flattening, the dark Photocopy lines from all layers therefore
             // combine instead of the top layer hiding the rest. Photocopy uses the current
-            // foreground and background colours, and this script does not reset them. Bit depth is
+            // foreground and background colours, so this script resets them first. Bit depth is
             // set to 8 before the loop because Photocopy only runs on 8-bit images.
             string script = @"
 SelectLayerByName('HEIGHT');
@@ -428,6 +442,8 @@ var aD = activeDocument;
 var height = aD.layers['HEIGHT'];
 
 aD.bitsPerChannel = BitsPerChannelType.EIGHT;
+
+resetColors();
 
 for(var i = 0; i < height.layers.length; i++)
 {
