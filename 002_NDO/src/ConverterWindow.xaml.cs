@@ -23,6 +23,7 @@ namespace NDO
         // Photoshop new document mode (RGB) and fill (transparent)
         private const int PsNewRGB = 2;
         private const int PsTransparent = 3;
+        private bool keepOpenAfterConvert;
 
         #region Public Methods
 
@@ -207,6 +208,7 @@ namespace NDO
 
             if (result == true)
             {
+                keepOpenAfterConvert = true;
                 foreach (var filename in dialog.FileNames)
                 {
                     // Files that fail to open are skipped.
@@ -222,6 +224,8 @@ namespace NDO
                         Convert();
                     }
                 }
+                keepOpenAfterConvert = false;
+                if (!this.IsVisible) this.Close();
                 // Runs once after every file, and only when the dialog was confirmed.
                 CWindowFunctions.ReloadUI(); // Because we changed the documents
             }
@@ -235,7 +239,7 @@ namespace NDO
 
         private void Convert()
         {
-            // Each run ends by closing this window.
+            // Each run ends by closing this window, unless more files are still to convert.
             this.Hide(); // Don't want the window captured in the overview layer.
             String documentType = String.Empty;
             if (ConvertFromNormalButton.IsChecked.Value)
@@ -269,7 +273,7 @@ namespace NDO
             }
 
             PhotoshopCustomFunctions.ConvertInput(documentType, convertTo);
-            Close();
+            if (!keepOpenAfterConvert) Close();
         }
 
         private void ConvertClipBoard(object sender, RoutedEventArgs e)

@@ -19,6 +19,7 @@ namespace NDO
         private const int DocumentFillTransparent = 3;
 
         private System.Windows.Interop.HwndSource hwndSource;
+        private bool keepOpenAfterApply;
 
         public PresetWindow()
         {
@@ -379,6 +380,7 @@ namespace NDO
             if (result == true)
             {
                 // Open document
+                keepOpenAfterApply = true;
                 foreach (string filename in dlg.FileNames)
                 {
                     // Only files that opened successfully get the preset. ApplyPreset acts on
@@ -389,6 +391,8 @@ namespace NDO
                         ApplyPreset();
                     }
                 }
+                keepOpenAfterApply = false;
+                if (!this.IsVisible) this.Close();
 
                
             }
@@ -434,6 +438,7 @@ namespace NDO
 
             
             // The window stays hidden while Photoshop does the work and is closed at the end.
+            if (PresetListBox.SelectedItem == null) return;
             this.Hide();
             // The preset path is resolved before any document is opened or duplicated. This needs
             // a selected list item, which PopulateListBox and Search_KeyUp provide whenever the
@@ -518,7 +523,7 @@ namespace NDO
                 UILibrary.EvvezoPSWrapper.App.ActiveDocument = doc;
 
             }
-            this.Close();
+            if (!keepOpenAfterApply) this.Close();
 
 
         }
