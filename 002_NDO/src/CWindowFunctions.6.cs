@@ -189,8 +189,7 @@ aD.activeLayer.name = 'Sculpt Layer (Edgeless)';
                 }
 
                 // These settings are forced on only while the NormalObject below is built, so it
-                // is created as a sculpt normal. CreateInSculptMode is put back afterwards, and
-                // AutoCreateNormal is left false.
+                // is created as a sculpt normal. Both are put back afterwards.
                 bool prevautoset = Properties.Settings.Default.AutoCreateNormal;
                 bool prevsetting = Properties.Settings.Default.CreateInSculptMode;
                 Properties.Settings.Default.AutoCreateNormal = true;
@@ -202,7 +201,7 @@ aD.activeLayer.name = 'Sculpt Layer (Edgeless)';
                 }
                 finally
                 {
-                    Properties.Settings.Default.AutoCreateNormal = false;
+                    Properties.Settings.Default.AutoCreateNormal = prevautoset;
                     Properties.Settings.Default.CreateInSculptMode = prevsetting;
                 }
 

@@ -151,7 +151,7 @@ namespace NDO
             // The flag is raised only around the NormalObject construction.
             Properties.Settings.Default.AutoCreateNormal = true;
             NormalObject path = new NormalObject(type);
-            Properties.Settings.Default.AutoCreateNormal = false;
+            Properties.Settings.Default.AutoCreateNormal = previousAuto;
 
             // Now apply the Scaler system remove it from the stack
             jsx = PhotoshopCustomFunctions.CreateScalerJS() +
@@ -261,8 +261,15 @@ namespace NDO
 
             bool previousAuto = Properties.Settings.Default.AutoCreateNormal;
             Properties.Settings.Default.AutoCreateNormal = true;
-            NormalObject path = new NormalObject(type);
-            Properties.Settings.Default.AutoCreateNormal = false;
+            NormalObject path;
+            try
+            {
+                path = new NormalObject(type);
+            }
+            finally
+            {
+                Properties.Settings.Default.AutoCreateNormal = previousAuto;
+            }
 
             // The scaler is added only on the first creation. When normals already existed, the
             // current layer was just moved into the existing group.
