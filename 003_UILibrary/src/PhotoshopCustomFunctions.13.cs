@@ -41,16 +41,15 @@ namespace UILibrary
             dynamic doc = EvvezoPSWrapper.App.ActiveDocument;
             
             dynamic PathItems = doc.PathItems;
-            int i = 1;
-            while (i <= PathItems.Count)
+            int i = PathItems.Count;
+            while (i >= 1)
             {
-                // If paths 1 and 2 match and path 3 does not, this returns 2. A first path that
-                // doesn't match gives 0.
-                if ((int)PathItems[i].Kind != pathKind) { return i - 1; }
-                i++;
+                // Searches from the end, so the highest index with the requested kind is returned.
+                if ((int)PathItems[i].Kind == pathKind) { return i; }
+                i--;
             }
-            // Every path has that kind, so the run ends with the last one.
-            return i - 1;
+            // No path has that kind.
+            return -1;
         }
 
         #endregion

@@ -22,7 +22,7 @@ namespace Tests.UILibrary
             Assert.Equal(1, FirstPathIndexOf(PathItem.NormalPath, document));
             Assert.Equal(-1, FirstPathIndexOf(PathItem.ClippingPath));
             Assert.Equal(2, LastPathIndexOf(PathItem.NormalPath));
-            Assert.Equal(0, LastPathIndexOf(PathItem.WorkPath));
+            Assert.Equal(3, LastPathIndexOf(PathItem.WorkPath));
         }
 
         [Fact]

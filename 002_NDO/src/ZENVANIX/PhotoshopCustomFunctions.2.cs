@@ -40,18 +40,16 @@ namespace NDO
 		public static int LastPathIndexOf(int pathKind)
 		{
 			dynamic _dynamic = PhotoshopCustomFunctions.App.ActiveDocument.PathItems;
-			int num = 1;
-			while (_dynamic.Count >= num)
+			int num = _dynamic.Count;
+			while (num >= 1)
 			{
-				if ((int)_dynamic[num].Kind != pathKind)
+				if ((int)_dynamic[num].Kind == pathKind)
 				{
-					// Yields 0 when the very first path is of another kind.
-					return num - 1;
+					return num;
 				}
-				num++;
+				num--;
 			}
-			// Every path has that kind, so the run ends with the last one.
-			return num - 1;
+			return -1;
 		}
 	}
 }
