@@ -36,8 +36,10 @@ namespace UILibrary
             try {
             EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc2, 3);
             }
-            catch (COMException) {
-                // A COMException from Photoshop here is ignored.
+            catch (COMException e) {
+                // 0x8007274C follows OK on the duplicate-path dialog, and the path is still made.
+                // Any other COMException means no path was made, so there is nothing to return.
+                if (unchecked((uint)e.ErrorCode) != 0x8007274C) return null;
             }
             return EvvezoPSWrapper.App.ActiveDocument.PathItems[LastPathIndexOf(1)];
         }
