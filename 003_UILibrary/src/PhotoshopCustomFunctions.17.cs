@@ -54,10 +54,10 @@ namespace UILibrary
 
             catch (COMException)
             {
+                return null;
             }
 
-            // If the make action fails, no new layer exists, so this returns whichever layer was
-            // already active.
+            // Reached only when the make succeeded, so this is the new layer.
             return EvvezoPSWrapper.App.ActiveDocument.ActiveLayer;
         }
     }
