@@ -32,8 +32,8 @@ namespace UILibrary
             descriptor.PutInteger((int)EvvezoPSWrapper.App.StringIDToTypeID("version"),
                        version);
 
-            // Only COM errors are swallowed, so a failed copy returns normally and the caller
-            // cannot tell it apart from success. Any other exception still propagates.
+            // COM errors are rethrown, so the caller can tell a failed copy apart from success.
+            // Any other exception still propagates.
             try
             {
                 EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("duplicate"),
@@ -41,9 +41,10 @@ namespace UILibrary
             }
             catch (COMException)
             {
+                throw;
             }
 
-            // If the duplicate failed, this is whichever layer was active before the call.
+            // After a successful duplicate, this is the new copy, which Photoshop makes active.
             return EvvezoPSWrapper.App.ActiveDocument.ActiveLayer;
         }
     }
