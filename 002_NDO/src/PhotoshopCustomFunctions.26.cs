@@ -13,10 +13,13 @@ namespace NDO {
       ref1.PutEnumerated((int)App.CharIDToTypeID("Mn  "), (int)App.CharIDToTypeID("MnIt"), (int)App.CharIDToTypeID("PrnS"));
       desc.PutReference((int)App.CharIDToTypeID("null"), ref1);
       try {
-        App.ExecuteAction((int)App.CharIDToTypeID("slct"), desc, 3);
-        // Restoring the resolution afterwards keeps the new zoom but leaves the document's
-        // resolution as it was.
-        App.ActiveDocument.ResizeImage(null, null, resolution, EPsResampleMethod.psNoResampling);
+        try {
+          App.ExecuteAction((int)App.CharIDToTypeID("slct"), desc, 3);
+        } finally {
+          // Restoring the resolution afterwards keeps the new zoom but leaves the document's
+          // resolution as it was, also when the select fails.
+          App.ActiveDocument.ResizeImage(null, null, resolution, EPsResampleMethod.psNoResampling);
+        }
         return true;
 
       } catch (COMException) { return false; }

@@ -24,9 +24,14 @@ namespace UILibrary {
 
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), action, 3);
-
-                EvvezoPSWrapper.App.ActiveDocument.ResizeImage(null, null, outputvalue, EPsResampleMethod.psNoResampling);
+                try
+                {
+                    EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), action, 3);
+                }
+                finally
+                {
+                    EvvezoPSWrapper.App.ActiveDocument.ResizeImage(null, null, outputvalue, EPsResampleMethod.psNoResampling);
+                }
                 // Stays false whenever the select or the restore throws a COMException.
                 success = true;
             }
