@@ -16,9 +16,9 @@ namespace UILibrary
                 descriptor.PutBoolean((int)EvvezoPSWrapper.App.StringIDToTypeID("merged"), _merged);
                 EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("duplicate"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
             }
-            catch (System.Runtime.InteropServices.COMException) { }
-            // If the duplicate fails, this returns whichever document was already active, so
-            // callers cannot tell the copy from the source.
+            catch (System.Runtime.InteropServices.COMException) { return null; }
+            // If the duplicate fails, this returns null, so callers cannot mistake the source
+            // for the copy.
             return EvvezoPSWrapper.App.ActiveDocument;
         }
     }
