@@ -58,6 +58,17 @@ namespace Tests.DDO
         }
 
         [Fact]
+        public void AProjectNamedWithMAPReopensItsOwnMaps()
+        {
+            MakeFile("MAPLE [Albedo].psd");
+            Open("MAPLE [Normal].psd");
+
+            string reopen = DDOStyles.CloseDDOProject(false, true, true, false);
+
+            Assert.Contains(" open(File('" + Folder.Replace("\\", "/") + "/MAPLE [Albedo].psd')); ", reopen);
+        }
+
+        [Fact]
         public void OnlyAMapDocumentClosesTheProject()
         {
             Open("Rock_Mask.psd");

@@ -49,6 +49,7 @@ namespace Tests.NDO
             Assert.Equal(normal.Info.Instructions, original.Info.Instructions);
             Assert.Contains("\"Normal to NDO Normal\"", Scripts);
             Assert.Contains("setChannels(false, false, false, false);", Scripts);
+            Assert.Contains("canvasSize(false, docWidth, docHeight,", Scripts);
         }
 
         [Fact]
@@ -85,6 +86,9 @@ namespace Tests.NDO
 
             document.PathItems.Items.RemoveAt(2);
             Assert.Equal(2, PhotoshopCustomFunctions.LastPathIndexOf(PathItem.NormalPath));
+
+            document.PathItems.Items.Insert(0, new PathItem { Kind = PathItem.WorkPath });
+            Assert.Equal(3, PhotoshopCustomFunctions.LastPathIndexOf(PathItem.NormalPath));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using NDO;
@@ -96,6 +97,22 @@ namespace Tests.NDO
             Assert.Equal("Photograph", global::NDO.Normal.CNormalRoot.GetRootProperty(name, "rootType"));
             Assert.Equal("rootType=[Photograph]; gUID=[abc]; editMode=[Zip]; ", global::NDO.Normal.CNormalRoot.ChangeRootProperty(name, "editMode", "Zip"));
             Assert.ThrowsAny<System.ArgumentOutOfRangeException>(() => global::NDO.Normal.CNormalRoot.GetRootProperty("rootType=[Photograph", "rootType"));
+        }
+
+        [Fact]
+        public void AFractionalGroupOpacityStaysOneScriptArgumentUnderACommaLocale()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string script = global::NDO.Normal.CNormalGroup.GenerateJS(ERootType.Brush, EEditMode.Normal, 12.5, "normal", ShortGuid.NewGuid(), "N", false);
+                Assert.Contains("GroupSelected('N', 12.5, 'normal')", script);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
