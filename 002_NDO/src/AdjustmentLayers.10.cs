@@ -47,14 +47,7 @@ namespace NDO
                (int)App.StringIDToTypeID("adjustmentLayer"),
                levels);
 
-            try
-            {
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer, 3);
-            }
-            catch (System.Runtime.InteropServices.COMException)
-            {
-                throw;
-            }
+            App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer, 3);
 
             return App.ActiveDocument.ActiveLayer;
         }

@@ -35,14 +35,7 @@ namespace NDO
             a.PutObject(App.StringIDToTypeID("type"), App.StringIDToTypeID("channelMixer"), c);
             
             d.PutObject(App.StringIDToTypeID("using"), App.StringIDToTypeID("adjustmentLayer"), a);
-            try
-            {
-                App.ExecuteAction(App.StringIDToTypeID("make"), d, 3);
-            }
-            catch (System.Runtime.InteropServices.COMException)
-            {
-                throw;
-            }
+            App.ExecuteAction(App.StringIDToTypeID("make"), d, 3);
 
             // The newly made layer is now the active layer.
             return App.ActiveDocument.ActiveLayer;

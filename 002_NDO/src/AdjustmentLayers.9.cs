@@ -26,14 +26,7 @@ namespace NDO
             norm.PutObject((int)App.StringIDToTypeID("type"), (int)App.StringIDToTypeID("thresholdClassEvent"), thresholdMap);
             adjustmentLayer1.PutObject((int)App.StringIDToTypeID("using"), (int)App.StringIDToTypeID("adjustmentLayer"), norm);
 
-            try
-            {
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer1, 3); // 3 means dialog off
-            }
-            catch (COMException)
-            {
-                throw;
-            }
+            App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer1, 3); // 3 means dialog off
             // The make action succeeded, so this is the new threshold layer.
             return App.ActiveDocument.ActiveLayer;
         }

@@ -41,14 +41,7 @@ namespace NDO
             dynamic refer = EvvezoPSWrapper.GetActionReference();
             refer.PutClass(App.StringIDToTypeID("layer"));
             desc.PutReference(App.StringIDToTypeID("null"), refer);
-            try
-            {
-                App.ExecuteAction(App.StringIDToTypeID("make"), desc, 3);
-            }
-            catch (COMException)
-            {
-                throw;
-            }
+            App.ExecuteAction(App.StringIDToTypeID("make"), desc, 3);
             // A failed make propagates its COMException, so the layer returned here is the one just made.
             return App.ActiveDocument.ActiveLayer;
         }

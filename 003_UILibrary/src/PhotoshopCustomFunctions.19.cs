@@ -32,17 +32,10 @@ namespace UILibrary
             descriptor.PutInteger((int)EvvezoPSWrapper.App.StringIDToTypeID("version"),
                        version);
 
-            // COM errors are rethrown, so the caller can tell a failed copy apart from success.
+            // COM errors reach the caller, so it can tell a failed copy apart from success.
             // Any other exception still propagates.
-            try
-            {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("duplicate"),
-                        descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
-            }
-            catch (COMException)
-            {
-                throw;
-            }
+            EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("duplicate"),
+                    descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
 
             // After a successful duplicate, this is the new copy, which Photoshop makes active.
             return EvvezoPSWrapper.App.ActiveDocument.ActiveLayer;
