@@ -78,7 +78,7 @@ namespace DDO
             descriptor.PutReference((int)app.CharIDToTypeID("null"), source);
             descriptor.PutReference((int)app.CharIDToTypeID("T   "), target);
             descriptor.PutString((int)app.CharIDToTypeID("Nm  "), m_LayerName);
-            app.ExecuteAction((int)app.CharIDToTypeID("Dplc"), descriptor, 3);
+            app.ExecuteAction((int)app.CharIDToTypeID("Dplc"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
         }
     }
 }

@@ -52,7 +52,7 @@ namespace DDO
                         reference.PutName((int)EvvezoPSWrapper.App.StringIDToTypeID("layer"), layerName);
                         descriptor.PutReference((int)EvvezoPSWrapper.App.StringIDToTypeID("null"), reference);
                         descriptor.PutBoolean((int)EvvezoPSWrapper.App.CharIDToTypeID("MkVs"), false);
-                        EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), descriptor, 3);
+                        EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                     }
                     catch (COMException)
                     {

@@ -47,7 +47,7 @@ namespace NDO
                (int)App.StringIDToTypeID("adjustmentLayer"),
                levels);
 
-            App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer, 3);
+            App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer, (int)EPsDialogModes.psDisplayNoDialogs);
 
             return App.ActiveDocument.ActiveLayer;
         }

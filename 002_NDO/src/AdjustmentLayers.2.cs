@@ -1,3 +1,4 @@
+using UILibrary;
 namespace NDO
 {
     partial class AdjustmentLayers
@@ -35,7 +36,7 @@ namespace NDO
             a.PutObject(App.StringIDToTypeID("type"), App.StringIDToTypeID("channelMixer"), c);
             
             d.PutObject(App.StringIDToTypeID("using"), App.StringIDToTypeID("adjustmentLayer"), a);
-            App.ExecuteAction(App.StringIDToTypeID("make"), d, 3);
+            App.ExecuteAction(App.StringIDToTypeID("make"), d, (int)EPsDialogModes.psDisplayNoDialogs);
 
             // The newly made layer is now the active layer.
             return App.ActiveDocument.ActiveLayer;

@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Runtime.InteropServices;
 
 
@@ -29,7 +30,7 @@ namespace NDO
 			// building the descriptors happen before this try and propagate.
 			try
 			{
-				((dynamic)App).ExecuteAction((int)((dynamic)App).StringIDToTypeID("make"), desc1, 3);
+				((dynamic)App).ExecuteAction((int)((dynamic)App).StringIDToTypeID("make"), desc1, (int)EPsDialogModes.psDisplayNoDialogs);
 				return true;
 			}
 			catch (COMException)

@@ -51,7 +51,7 @@ namespace NDO {
 
             // finally, execute the command.
             try {
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), sN, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), sN, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             } catch (System.Runtime.InteropServices.COMException) {
                 // Only a COMException raised while executing maps to false; failures while

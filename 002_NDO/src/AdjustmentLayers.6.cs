@@ -46,7 +46,7 @@ namespace NDO
             {
                 // This runs only after every descriptor is filled in, because the call reads them
                 // all.
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), layer_desc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), layer_desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

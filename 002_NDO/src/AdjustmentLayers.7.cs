@@ -41,7 +41,7 @@ namespace NDO
             try
             {
                 // Only a COMException becomes false; any other exception reaches the caller.
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), dscr, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), dscr, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -36,7 +36,7 @@ namespace NDO
             // The levels settings sit inside the layer descriptor, which goes under "using" in the
             // make descriptor.
             descriptor.PutObject((int)App.StringIDToTypeID("using"), (int)App.StringIDToTypeID("adjustmentLayer"), descriptor2);
-            App.ExecuteAction((int)App.StringIDToTypeID("make"), descriptor, 3);
+            App.ExecuteAction((int)App.StringIDToTypeID("make"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
             // If the make action throws a COMException it is passed on to the caller, so this only
             // returns the layer made active by a successful make action.
             return App.ActiveDocument.ActiveLayer;

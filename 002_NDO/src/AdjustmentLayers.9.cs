@@ -26,7 +26,7 @@ namespace NDO
             norm.PutObject((int)App.StringIDToTypeID("type"), (int)App.StringIDToTypeID("thresholdClassEvent"), thresholdMap);
             adjustmentLayer1.PutObject((int)App.StringIDToTypeID("using"), (int)App.StringIDToTypeID("adjustmentLayer"), norm);
 
-            App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer1, 3); // 3 means dialog off
+            App.ExecuteAction((int)App.StringIDToTypeID("make"), adjustmentLayer1, (int)EPsDialogModes.psDisplayNoDialogs);
             // The make action succeeded, so this is the new threshold layer.
             return App.ActiveDocument.ActiveLayer;
         }

@@ -35,7 +35,7 @@ namespace NDO
 
             // Opacity and any fill are applied in this one set call, so the descriptor must be
             // complete first.
-            stringid.ExecuteAction((int)stringid.StringIDToTypeID("set"), referenceToMakeCompareTo, 3);
+            stringid.ExecuteAction((int)stringid.StringIDToTypeID("set"), referenceToMakeCompareTo, (int)EPsDialogModes.psDisplayNoDialogs);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace NDO
             _descriptor.PutBoolean((int)_app.CharIDToTypeID("MkVs"), false);
             try
             {
-                _app.ExecuteAction((int)_app.CharIDToTypeID("slct"), _descriptor, 3);
+                _app.ExecuteAction((int)_app.CharIDToTypeID("slct"), _descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch{ };
             // Runs even when selection fails, since every exception from the select action is
@@ -75,7 +75,7 @@ namespace NDO
                 // target layer.
                 _descriptor.PutObject(_toObj, _toType, _renameDescriptor);
                 int _setId = (int)_app.StringIDToTypeID("set");
-                _app.ExecuteAction(_setId, _descriptor, 3);
+                _app.ExecuteAction(_setId, _descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException)
             {

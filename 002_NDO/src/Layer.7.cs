@@ -22,7 +22,7 @@ namespace NDO
           (actionList).PutReference(this.m_LayerReference);
           (actionType).PutList((int)application.StringIDToTypeID("null"), actionList);
           // The same command is sent whether or not the value changes.
-          application.ExecuteAction((int)application.StringIDToTypeID(value ? "show" : "hide"), actionType, 3);
+          application.ExecuteAction((int)application.StringIDToTypeID(value ? "show" : "hide"), actionType, (int)EPsDialogModes.psDisplayNoDialogs);
           // Recorded only after the editor runs the command without throwing, so a COMException
           // leaves the previous state and the caller gets no error.
           this.m_Visible = value;

@@ -1,3 +1,4 @@
+using UILibrary;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
@@ -21,7 +22,7 @@ namespace NDO
             // The descriptor is built outside the try, so COM failures there propagate.
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("select"), idslct, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("select"), idslct, (int)EPsDialogModes.psDisplayNoDialogs);
 
                 dynamic batchDesc = UILibrary.EvvezoPSWrapper.GetActionDescriptor();
                 dynamic batchRef = UILibrary.EvvezoPSWrapper.GetActionReference();
@@ -32,7 +33,7 @@ namespace NDO
 
                 batchDesc.PutReference((int)App.StringIDToTypeID("null"), batchRef);
 
-                App.ExecuteAction((int)App.StringIDToTypeID("select"), batchDesc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("select"), batchDesc, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException excep)
             {

@@ -63,7 +63,7 @@ namespace NDO
 
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("delete"), tempDesc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("delete"), tempDesc, (int)EPsDialogModes.psDisplayNoDialogs);
 
 
                 return true;

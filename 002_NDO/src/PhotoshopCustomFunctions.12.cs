@@ -23,7 +23,7 @@ namespace NDO{
 			actionDescriptor.PutString((int)App.StringIDToTypeID("name"), name);
 			try {
 				// Only the duplicate-name cancel is swallowed; any other COMException propagates.
-				App.ExecuteAction((int)App.StringIDToTypeID("make"), actionDescriptor, 3);
+				App.ExecuteAction((int)App.StringIDToTypeID("make"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
 			} catch (COMException e) when (unchecked((uint)e.ErrorCode) == 0x8007274C) {
 				// This is the only way to handle having the dialog shown if there's a duplicate path. >_<
 				// Pressing okay on the modal dialog results in a user cancelled editing an action error 8007274C

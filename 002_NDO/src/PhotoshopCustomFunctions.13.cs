@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
@@ -33,7 +34,7 @@ namespace NDO
 				App.ExecuteAction(
 				(int)App.StringIDToTypeID("delete"),
 				idEvent,
-				3);
+				(int)EPsDialogModes.psDisplayNoDialogs);
 				return true;
 			}
 			catch (COMException)

@@ -26,7 +26,7 @@ namespace NDO
 
             try
             {
-                App.ExecuteAction(App.StringIDToTypeID("delete"), desc, 3);
+                App.ExecuteAction(App.StringIDToTypeID("delete"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)
@@ -41,7 +41,7 @@ namespace NDO
             dynamic refer = EvvezoPSWrapper.GetActionReference();
             refer.PutClass(App.StringIDToTypeID("layer"));
             desc.PutReference(App.StringIDToTypeID("null"), refer);
-            App.ExecuteAction(App.StringIDToTypeID("make"), desc, 3);
+            App.ExecuteAction(App.StringIDToTypeID("make"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
             // A failed make propagates its COMException, so the layer returned here is the one just made.
             return App.ActiveDocument.ActiveLayer;
         }

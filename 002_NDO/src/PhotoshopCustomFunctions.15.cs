@@ -21,7 +21,7 @@ namespace NDO
             //Invoking Photoshop's native Fill function
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("fill"), desc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("fill"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -17,7 +17,7 @@ namespace NDO
             try
             {
                 // Refusal or cancel raises COMException, ignored below.
-                App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), desc1, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), desc1, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (System.Runtime.InteropServices.COMException)
             {

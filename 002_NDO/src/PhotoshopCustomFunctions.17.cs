@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Windows.Forms;
 
 
@@ -13,7 +14,7 @@ namespace NDO {
       desc3.PutInteger((int)App.StringIDToTypeID("version"), version);
       try {
         // Dialog mode 3 runs the action without showing dialogs.
-        App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), desc3, 3);
+        App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), desc3, (int)EPsDialogModes.psDisplayNoDialogs);
       } catch (System.Runtime.InteropServices.COMException) {
         // Ignore photoshop messagebox warnings for messing with unlocked layers when the new layer has been selected.
       }

@@ -37,7 +37,7 @@ namespace NDO
             {
                 // A COMException from make is ignored, so the method still returns normally when
                 // grouping fails.
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), fromIndices, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), fromIndices, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch(System.Runtime.InteropServices.COMException)
             {

@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Linq;
 using System.Runtime.InteropServices;
 
@@ -28,7 +29,7 @@ namespace NDO
             {
                 // A COMException from the make action is swallowed, so the method still returns
                 // whichever layer is then active.
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), descriptor1, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), descriptor1, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException)
             {

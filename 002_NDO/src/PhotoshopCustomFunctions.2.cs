@@ -27,7 +27,7 @@ namespace NDO
             desc33.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("solidColorLayer"), desc34);
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), desc33, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), desc33, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

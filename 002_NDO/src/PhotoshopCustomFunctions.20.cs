@@ -21,7 +21,7 @@ namespace NDO
             try
             {
                 // Dialog mode 3 runs the action without showing dialogs.
-                App.ExecuteAction((int)App.StringIDToTypeID("ungroupLayersEvent"), as_desc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("ungroupLayersEvent"), as_desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

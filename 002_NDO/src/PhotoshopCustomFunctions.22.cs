@@ -46,7 +46,7 @@ namespace NDO
             try
             {
                 // Dialog mode 3 runs the action without showing any dialogs.
-                App.ExecuteAction(App.StringIDToTypeID("set"), desc5, 3);
+                App.ExecuteAction(App.StringIDToTypeID("set"), desc5, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (System.Runtime.InteropServices.COMException)
             {

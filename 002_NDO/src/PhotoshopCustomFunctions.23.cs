@@ -69,7 +69,7 @@ namespace NDO
             // still reach the caller.
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), (idPut), 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), (idPut), (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException E) { return false; }

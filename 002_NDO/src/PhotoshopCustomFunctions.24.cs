@@ -1,3 +1,4 @@
+using UILibrary;
 namespace NDO
 {
     public partial class PhotoshopCustomFunctions
@@ -30,7 +31,7 @@ namespace NDO
 	{
 		// A COMException from the editor is swallowed, so a rejected request leaves the setting
 		// unchanged and the caller gets no signal.
-		App.ExecuteAction((int)(App.CharIDToTypeID("setd")), desc, 3);
+		App.ExecuteAction((int)(App.CharIDToTypeID("setd")), desc, (int)EPsDialogModes.psDisplayNoDialogs);
 	}
  	catch (System.Runtime.InteropServices.COMException)
  	{

@@ -1,3 +1,4 @@
+using UILibrary;
 namespace NDO
 {
     using Microsoft.Win32;
@@ -32,7 +33,7 @@ namespace NDO
                 // Editor errors are swallowed, so a failed set leaves the option unchanged and the
                 // caller is not told.
                 App.ExecuteAction((int) App.CharIDToTypeID("setd"), settings,
-                    3);
+                    (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException) { }
         }

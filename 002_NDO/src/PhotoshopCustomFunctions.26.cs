@@ -14,7 +14,7 @@ namespace NDO {
       desc.PutReference((int)App.CharIDToTypeID("null"), ref1);
       try {
         try {
-          App.ExecuteAction((int)App.CharIDToTypeID("slct"), desc, 3);
+          App.ExecuteAction((int)App.CharIDToTypeID("slct"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
         } finally {
           // Restoring the resolution afterwards keeps the new zoom but leaves the document's
           // resolution as it was, also when the select fails.

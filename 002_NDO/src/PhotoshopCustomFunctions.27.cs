@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Runtime.InteropServices;
 
 namespace NDO
@@ -21,7 +22,7 @@ namespace NDO
             // non-COM exception, still reach the caller.
             try
             {
-                App.ExecuteAction((int)App.CharIDToTypeID("slct"), d, 3);
+                App.ExecuteAction((int)App.CharIDToTypeID("slct"), d, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

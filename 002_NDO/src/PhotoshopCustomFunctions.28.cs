@@ -28,7 +28,7 @@ namespace NDO
             {
                 // Only this call is guarded. A COMException here means the editor refused, and it
                 // is reported as false. Errors while building the descriptor still propagate.
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), idTranspEnum, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), idTranspEnum, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

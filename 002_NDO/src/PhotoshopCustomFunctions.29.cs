@@ -1,3 +1,4 @@
+using UILibrary;
 namespace NDO
 {
     using System.Runtime.Versioning;
@@ -19,7 +20,7 @@ namespace NDO
             desc4.PutReference((int)App.StringIDToTypeID("null"), ref5);
 
             // Duplicate the selection as a new channel of the current document, without dialogs (3)
-            App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), desc4, 3);
+            App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), desc4, (int)EPsDialogModes.psDisplayNoDialogs);
             // The duplicate is appended as the last channel, and the document's channel collection
             // is 1-based, so Count indexes the channel just created.
             return App.ActiveDocument.Channels[App.ActiveDocument.Channels.Count];

@@ -1,3 +1,4 @@
+using UILibrary;
 using System;
 using System.Runtime.InteropServices;
 using ActionDescriptor = System.Object;
@@ -22,7 +23,7 @@ namespace NDO
             desc0.PutBoolean((int)App.StringIDToTypeID("apply"), apply);
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("delete"), desc0, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("delete"), desc0, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -29,7 +29,7 @@ namespace NDO
 
             try
             {
-                App.ExecuteAction((int)App.CharIDToTypeID("slct"), desc, 3);
+                App.ExecuteAction((int)App.CharIDToTypeID("slct"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException) //no more layers

@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Runtime.InteropServices;
 
 namespace NDO
@@ -16,7 +17,7 @@ namespace NDO
 			// propagate.
 			try
 			{
-				App.ExecuteAction((int) App.StringIDToTypeID("select"), descriptor, 3);
+				App.ExecuteAction((int) App.StringIDToTypeID("select"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs);
 				return true;
 			}
 			catch (COMException)
@@ -36,7 +37,7 @@ namespace NDO
 		{
 			try
 			{
-				App.ExecuteAction((int) App.StringIDToTypeID("copyEffects"), null, 3);
+				App.ExecuteAction((int) App.StringIDToTypeID("copyEffects"), null, (int)EPsDialogModes.psDisplayNoDialogs);
 				return true;
 			}
 			catch (COMException)

@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Runtime.InteropServices;
 
 namespace NDO
@@ -20,7 +21,7 @@ namespace NDO
             {
                 // Mode 3 shows no dialogs, so a rejected action raises COMException instead of
                 // waiting on the user.
-                App.ExecuteAction((int)App.StringIDToTypeID("disableLayerStyle"), actionDesc, 3); // do silent
+                App.ExecuteAction((int)App.StringIDToTypeID("disableLayerStyle"), actionDesc, (int)EPsDialogModes.psDisplayNoDialogs); // do silent
                 return true;
             }
             catch (COMException exc)
@@ -34,7 +35,7 @@ namespace NDO
             object actionDesc = UILibrary.EvvezoPSWrapper.GetActionDescriptor();
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("pasteEffects"), actionDesc, 3); // do silent
+                App.ExecuteAction((int)App.StringIDToTypeID("pasteEffects"), actionDesc, (int)EPsDialogModes.psDisplayNoDialogs); // do silent
                 return true;
             }
             catch (COMException exc)

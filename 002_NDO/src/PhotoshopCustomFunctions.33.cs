@@ -24,7 +24,7 @@ namespace NDO
             // reaches the caller.
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("hide"), ActionDesciptor, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("hide"), ActionDesciptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             } catch (COMException e)
             {

@@ -1,3 +1,4 @@
+using UILibrary;
 using Microsoft.CSharp.RuntimeBinder;
 using System.Runtime.InteropServices;
 
@@ -17,7 +18,7 @@ namespace NDO
             desc25.PutReference((int)App.StringIDToTypeID("null"), ref8);
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("select"), desc25, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("select"), desc25, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -22,7 +22,7 @@ namespace NDO
           desc.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("layer"), opacityDesc);
         try
         {
-          App.ExecuteAction((int)App.StringIDToTypeID("set"), desc, 3);
+          App.ExecuteAction((int)App.StringIDToTypeID("set"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
           return true;
         }
         catch (COMException)

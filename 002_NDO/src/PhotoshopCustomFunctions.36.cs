@@ -12,7 +12,7 @@ namespace NDO
 			desc.PutEnumerated((int)App.StringIDToTypeID("antiAlias"), (int)App.StringIDToTypeID("antiAliasType"), (int)App.StringIDToTypeID("antiAliasNone"));
 			try
 			{
-				App.ExecuteAction((int)App.StringIDToTypeID("paste"), desc, 3);
+				App.ExecuteAction((int)App.StringIDToTypeID("paste"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
 				return true;
 			}
 			catch (COMException)

@@ -56,7 +56,7 @@ namespace NDO
             // Apply changes
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("transform"), desc, 1);
+                App.ExecuteAction((int)App.StringIDToTypeID("transform"), desc, (int)EPsDialogModes.psDisplayAllDialogs);
                 return true;
 
             }catch(COMException e)

@@ -1,3 +1,4 @@
+using UILibrary;
 namespace NDO
 {
     public partial class PhotoshopCustomFunctions
@@ -23,7 +24,7 @@ namespace NDO
                     (int)App.StringIDToTypeID("addToSelectionContinuous"));
 
                 actionDescriptor.PutBoolean((int)App.StringIDToTypeID("makeVisible"), false);
-                App.ExecuteAction((int)App.StringIDToTypeID("select"), actionDescriptor, 1);
+                App.ExecuteAction((int)App.StringIDToTypeID("select"), actionDescriptor, (int)EPsDialogModes.psDisplayAllDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

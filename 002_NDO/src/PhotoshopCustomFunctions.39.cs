@@ -34,7 +34,7 @@ namespace NDO
                 // failures while building the descriptors.
                 try
                 {
-                    App.ExecuteAction((int)App.StringIDToTypeID("set"), desc, 3);
+                    App.ExecuteAction((int)App.StringIDToTypeID("set"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
                     return true;
                 }
                 catch (COMException)

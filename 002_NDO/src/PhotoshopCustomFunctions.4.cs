@@ -32,7 +32,7 @@ namespace NDO
             { 
                 // If the make command fails, the COMException is swallowed and the method returns
                 // whatever layer was already active, not a new fill layer.
-                App.ExecuteAction((int)(App.StringIDToTypeID("make")), id1181, 3);                 
+                App.ExecuteAction((int)(App.StringIDToTypeID("make")), id1181, (int)EPsDialogModes.psDisplayNoDialogs);                 
             }
             catch (System.Runtime.InteropServices.COMException ce)
             {

@@ -23,7 +23,7 @@ namespace NDO
                 // True makes the copy a single flattened layer.
                 toRef.PutBoolean((int)App.StringIDToTypeID("merged"), _merged);
 
-                App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), toRef, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("duplicate"), toRef, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (System.Runtime.InteropServices.COMException)
             {

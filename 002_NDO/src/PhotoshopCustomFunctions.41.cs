@@ -1,3 +1,4 @@
+using UILibrary;
 
 namespace NDO
 {
@@ -18,7 +19,7 @@ namespace NDO
                 // The source layer is found by name.
                 l.PutName((int)App.StringIDToTypeID("layer"), _layerName);
                 d.PutReference((int)App.StringIDToTypeID("using"), l);
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), d, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), d, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch(System.Runtime.InteropServices.COMException){
                 // Only COM failures become false; other exceptions from the dynamic calls still

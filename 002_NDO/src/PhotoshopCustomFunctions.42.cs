@@ -35,7 +35,7 @@ namespace NDO
             desc10.PutObject((int)App.StringIDToTypeID("to"), (int)App.StringIDToTypeID("calculation"), desc11);
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), desc10, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), desc10, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException e)

@@ -1,3 +1,4 @@
+using UILibrary;
 using CT = UILibrary.EvvezoPSWrapper;
 
 namespace NDO
@@ -19,7 +20,7 @@ namespace NDO
             d.PutEnumerated((int)App.StringIDToTypeID("using"), (int)App.StringIDToTypeID("userMaskEnabled"), (int)App.StringIDToTypeID("revealSelection"));
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), d, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), d, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

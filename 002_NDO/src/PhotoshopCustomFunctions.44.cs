@@ -20,7 +20,7 @@ namespace NDO
       {
         // Dialog mode 3 shows no dialogs, so a rejected command surfaces as a COMException and
         // becomes false.
-        App.ExecuteAction((int)App.StringIDToTypeID("make"), desc45, 3);
+        App.ExecuteAction((int)App.StringIDToTypeID("make"), desc45, (int)EPsDialogModes.psDisplayNoDialogs);
         return true;
       }
       catch (COMException)

@@ -20,7 +20,7 @@ namespace NDO
 
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), setDescriptor, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), setDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

@@ -17,7 +17,7 @@ namespace NDO
             maskMakeDesc.PutEnumerated((int)App.StringIDToTypeID("using"), (int)App.StringIDToTypeID("userMaskEnabled"), (int)App.StringIDToTypeID("hideAll"));
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), maskMakeDesc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), maskMakeDesc, (int)EPsDialogModes.psDisplayNoDialogs);
             }catch(COMException)
             {
                 // The editor reports a rejected action as a COMException, which becomes false here

@@ -22,7 +22,7 @@ namespace NDO
 
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("select"), actionDescriptor, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("select"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

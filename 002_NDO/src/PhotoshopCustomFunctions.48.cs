@@ -25,7 +25,7 @@ namespace NDO
             {
                 // A COMException means the editor rejected the command and yields false; any other
                 // exception reaches the caller.
-                App.ExecuteAction((int)App.StringIDToTypeID("applyImageEvent"), applyArgsDescriptor, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("applyImageEvent"), applyArgsDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Runtime.InteropServices;
 using System.Windows;
 
@@ -17,7 +18,7 @@ namespace NDO
 
                     try
                         {
-                            App.ExecuteAction((int)App.StringIDToTypeID("delete"), targetMaskDescriptor, 3);
+                            App.ExecuteAction((int)App.StringIDToTypeID("delete"), targetMaskDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                             return true;
                         }
                     catch (COMException)

@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Runtime.InteropServices;
 
 namespace NDO
@@ -32,7 +33,7 @@ namespace NDO
             contentDesc.PutObject((int)App.StringIDToTypeID("using"), (int)App.StringIDToTypeID("contentLayer"), propDesc);
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), contentDesc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), contentDesc, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException)
             {

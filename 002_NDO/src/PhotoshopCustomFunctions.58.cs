@@ -1,3 +1,4 @@
+using UILibrary;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -20,7 +21,7 @@ namespace NDO
             desc19.PutReference((int)(App.CharIDToTypeID("null")), ref14);
             desc19.PutBoolean((int)(App.CharIDToTypeID("MkVs")), _visible);
             // Dialog mode 3 runs the select without showing any dialogs.
-            App.ExecuteAction((int)(App.CharIDToTypeID("slct")), desc19, 3);
+            App.ExecuteAction((int)(App.CharIDToTypeID("slct")), desc19, (int)EPsDialogModes.psDisplayNoDialogs);
         }
 
         public static List<int> GetLayersIndex(bool _searchEntireDocument, bool _includeLayers)

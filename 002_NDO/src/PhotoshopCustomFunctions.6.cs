@@ -45,7 +45,7 @@ namespace NDO
             {
                 // Any COM error is swallowed, so a failed make leaves the previously active layer
                 // in place and the return below hands that layer back instead.
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), action, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), action, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (System.Runtime.InteropServices.COMException)
             { }

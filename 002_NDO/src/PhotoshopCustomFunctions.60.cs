@@ -262,7 +262,7 @@ catch(e)
             {
                 // The return value of ExecuteAction is ignored; success means only that no
                 // exception was raised.
-                App.ExecuteAction((int)App.StringIDToTypeID("open"), desc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("open"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (Exception)

@@ -39,7 +39,7 @@ namespace NDO
             try
             {
                 //NOTE: Passing 3 as the third parameter treats the action as a "no dialog" action.
-                App.ExecuteAction((int)App.StringIDToTypeID("make"), actionDescriptor1, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("make"), actionDescriptor1, (int)EPsDialogModes.psDisplayNoDialogs);
                 
                 return true;
             }

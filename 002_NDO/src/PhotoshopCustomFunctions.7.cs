@@ -45,7 +45,7 @@ namespace NDO
 			{
 				// Dialog mode 3 suppresses dialogs, so a rejected action throws COMException
 				// instead of waiting on the user.
-				App.ExecuteAction((int)App.StringIDToTypeID("make"), d, 3);
+				App.ExecuteAction((int)App.StringIDToTypeID("make"), d, (int)EPsDialogModes.psDisplayNoDialogs);
 				return true;
 			}
 			catch (COMException)

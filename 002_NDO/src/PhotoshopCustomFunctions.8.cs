@@ -1,3 +1,4 @@
+using UILibrary;
 namespace NDO
 {
     public partial class PhotoshopCustomFunctions
@@ -12,7 +13,7 @@ namespace NDO
             desc33.putReference((int)App.CharIDToTypeID("null"), ref32);
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("selectAllLayers"), desc33, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("selectAllLayers"), desc33, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

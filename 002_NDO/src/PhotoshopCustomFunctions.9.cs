@@ -28,7 +28,7 @@ namespace NDO
             // select underlying layer in layers panel
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("select"), desc, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("select"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 // True only means the editor raised no error while running the select action.
                 return true;
             }

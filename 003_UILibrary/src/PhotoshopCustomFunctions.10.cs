@@ -50,7 +50,7 @@ namespace UILibrary
             // and reference, and any non-COM exception, still reach the caller.
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("selectAllLayers"), descriptor, 3);  // DialogMode.DISPLAY_NO_DIALOG
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("selectAllLayers"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs);  // DialogMode.DISPLAY_NO_DIALOG
                 return (true);
             }
             catch (System.Runtime.InteropServices.COMException)  // Adobe returns E_FAIL if you exited out of the dialog through X or Cancel.  So we consume it.

@@ -17,7 +17,7 @@ namespace UILibrary
             {
                 // Only this call is guarded; a COMException while building the descriptor still
                 // reaches the caller.
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("select"), actionDescriptor, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("select"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -27,7 +27,7 @@ namespace UILibrary
             try
             {
                 dynamic app = SDK.App;
-                app.ExecuteAction((int)SDK.App.StringIDToTypeID("select"), dic, 3);
+                app.ExecuteAction((int)SDK.App.StringIDToTypeID("select"), dic, (int)EPsDialogModes.psDisplayNoDialogs);
 
 
                 dynamic layerSet = SDK.GetActionDescriptor();
@@ -46,7 +46,7 @@ namespace UILibrary
                 dynamic setLayer = SDK.App;
                 // This select runs only after the layer select, so the ordinal target resolves to
                 // the layer just chosen.
-                setLayer.ExecuteAction((int)setLayer.StringIDToTypeID("select"), layerSet, 3);
+                setLayer.ExecuteAction((int)setLayer.StringIDToTypeID("select"), layerSet, (int)EPsDialogModes.psDisplayNoDialogs);
                 
                 return true;
             }

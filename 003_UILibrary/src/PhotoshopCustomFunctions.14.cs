@@ -15,7 +15,7 @@ namespace UILibrary
 
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("delete"), action_d, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("delete"), action_d, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -34,7 +34,7 @@ namespace UILibrary
             desc2.PutReference((int)EvvezoPSWrapper.App.StringIDToTypeID("from"), ref3);      // "from" = vectorMask
             desc2.PutString((int)EvvezoPSWrapper.App.StringIDToTypeID("name"), name);        // "name" = name
             try {
-            EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc2, 3);
+            EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc2, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException e) {
                 // 0x8007274C follows OK on the duplicate-path dialog, and the path is still made.

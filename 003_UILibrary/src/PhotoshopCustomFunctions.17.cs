@@ -27,7 +27,7 @@ namespace UILibrary
             // Only a COMException gives false; any other exception reaches the caller.
             try
             {
-                d.ExecuteAction((int)d.StringIDToTypeID("delete"), desc1, 3);
+                d.ExecuteAction((int)d.StringIDToTypeID("delete"), desc1, (int)EPsDialogModes.psDisplayNoDialogs);
 
                 return true;
             }
@@ -49,7 +49,7 @@ namespace UILibrary
 
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
             }
 
             catch (COMException)

@@ -27,7 +27,7 @@ namespace UILibrary
             // only a COMException becomes false.
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("fill"), desc, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("fill"), desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException e)

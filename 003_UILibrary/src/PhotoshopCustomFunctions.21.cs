@@ -51,7 +51,7 @@ namespace UILibrary
 
                 // Dialog mode 3 runs the action without showing any dialog, so nothing waits on
                 // the user. A COM error from the editor becomes a false result.
-                EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.StringIDToTypeID("set"), actionRef1, 3);
+                EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.StringIDToTypeID("set"), actionRef1, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
 

@@ -39,7 +39,7 @@ namespace UILibrary
             desc3.PutObject(EvvezoPSWrapper.App.StringIDToTypeID("to"), EvvezoPSWrapper.App.StringIDToTypeID("layer"), desc6);
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.StringIDToTypeID("set"), desc3, 3);
+                EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.StringIDToTypeID("set"), desc3, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

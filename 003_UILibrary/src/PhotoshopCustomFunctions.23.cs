@@ -21,7 +21,7 @@ namespace UILibrary
             // above still reach the caller.
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("setd"), d, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("setd"), d, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (System.Runtime.InteropServices.COMException) { }
         }

@@ -26,7 +26,7 @@ namespace UILibrary {
             {
                 try
                 {
-                    EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), action, 3);
+                    EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), action, (int)EPsDialogModes.psDisplayNoDialogs);
                 }
                 finally
                 {

@@ -26,7 +26,7 @@ namespace UILibrary
             try
             {
                 int sID = (int)EvvezoPSWrapper.App.CharIDToTypeID("slct");
-                EvvezoPSWrapper.App.ExecuteAction(sID, desc, 3);
+                EvvezoPSWrapper.App.ExecuteAction(sID, desc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -21,7 +21,7 @@ namespace UILibrary
             // caller.
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), actionDescriptor, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.CharIDToTypeID("slct"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

@@ -40,7 +40,7 @@ namespace UILibrary
             idICYO.PutReference((int)QPS.App.StringIDToTypeID("null"), idcurrentToolOptions);
             try
             {
-                QPS.App.ExecuteAction((int)QPS.App.StringIDToTypeID("select"), idICYO, 3);
+                QPS.App.ExecuteAction((int)QPS.App.StringIDToTypeID("select"), idICYO, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)
@@ -60,7 +60,7 @@ namespace UILibrary
         {
             try
             {
-                QPS.App.ExecuteAction((int)QPS.App.StringIDToTypeID("copyEffects"), null, 3);
+                QPS.App.ExecuteAction((int)QPS.App.StringIDToTypeID("copyEffects"), null, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -32,7 +32,7 @@ namespace UILibrary
             // Finally, send the whole thing off to Photoshop (3 = display no dialogs)
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("hide"), ad, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("hide"), ad, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -18,7 +18,7 @@ namespace UILibrary
             // currently targeted layer.
             d.PutEnumerated((int)EvvezoPSWrapper.App.StringIDToTypeID("layer"), (int)EvvezoPSWrapper.App.StringIDToTypeID("ordinal"), (int)EvvezoPSWrapper.App.StringIDToTypeID("targetEnum"));
             id2.PutReference((int)EvvezoPSWrapper.App.StringIDToTypeID("null"), d);
-            try { EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("select"), id2, 3); }
+            try { EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("select"), id2, (int)EPsDialogModes.psDisplayNoDialogs); }
             catch (System.Runtime.InteropServices.COMException)
             {
                 // A failure raised by the editor is reported as false; other exception types still

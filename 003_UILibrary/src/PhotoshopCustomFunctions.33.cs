@@ -24,7 +24,7 @@ namespace UILibrary
             // other errors reach the caller.
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("set"), descriptor, 3); // DialogModes.DisplayNoDialogs
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("set"), descriptor, (int)EPsDialogModes.psDisplayNoDialogs); // DialogModes.DisplayNoDialogs
                 return true;
             }
             catch (COMException)

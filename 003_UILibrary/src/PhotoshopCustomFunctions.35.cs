@@ -51,7 +51,7 @@ namespace UILibrary
                 EvvezoPSWrapper.App.ExecuteAction(
                     (int)EvvezoPSWrapper.App.StringIDToTypeID("transform"),
                     desc9,
-                    1);
+                    (int)EPsDialogModes.psDisplayAllDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

@@ -22,7 +22,7 @@ namespace UILibrary
                     (int)EvvezoPSWrapper.App.StringIDToTypeID("addToSelectionContinuous"));
                 // Selecting leaves layer visibility unchanged.
                 desc.PutBoolean((int)EvvezoPSWrapper.App.StringIDToTypeID("makeVisible"), false);
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("select"), desc, 1);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("select"), desc, (int)EPsDialogModes.psDisplayAllDialogs);
 
                 return true;
             }

@@ -27,7 +27,7 @@ namespace UILibrary
 				try
 				{
 					// The result is true only when Photoshop runs the set without a COM error.
-					EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("set"), actionDescriptor, 3);
+					EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("set"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
 					result = true;
 				}
 				catch (COMException)

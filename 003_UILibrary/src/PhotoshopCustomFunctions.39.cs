@@ -24,8 +24,7 @@ namespace UILibrary
                 ref27.PutName((int)EvvezoPSWrapper.App.StringIDToTypeID("layer"), _layerName);
                 desc22.PutReference((int)EvvezoPSWrapper.App.StringIDToTypeID("using"), ref27);
 
-                // 3 = display no dialogs
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc22, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc22, (int)EPsDialogModes.psDisplayNoDialogs);
 
                 return true;
             }

@@ -22,7 +22,7 @@ namespace UILibrary
             // descriptor above reaches the caller instead of returning false.
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc1, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("make"), desc1, (int)EPsDialogModes.psDisplayNoDialogs);
                 
                 // True means only that the editor did not throw.
                 return true;

@@ -19,7 +19,7 @@ namespace UILibrary
             try
             {
                 // Only a COMException becomes false; any other exception reaches the caller.
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("select"), actionDesc, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("select"), actionDesc, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

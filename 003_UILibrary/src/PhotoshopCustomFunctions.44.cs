@@ -29,7 +29,7 @@ namespace UILibrary
 
             try
             {
-                PS.App.ExecuteAction((int)PS.App.StringIDToTypeID("applyImageEvent"), saveState, 3);
+                PS.App.ExecuteAction((int)PS.App.StringIDToTypeID("applyImageEvent"), saveState, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -28,7 +28,7 @@ namespace UILibrary
             {
                 // Dialog mode 3 runs the set without showing a Photoshop dialog, so nothing waits
                 // for user input.
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("set"), descriptor1, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("set"), descriptor1, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (COMException)

@@ -30,7 +30,7 @@ namespace UILibrary
             AR.PutIndex(EvvezoPSWrapper.App.CharIDToTypeID("Lyr "), _index);
             AD.PutReference(EvvezoPSWrapper.App.CharIDToTypeID("null"), AR);
             AD.PutBoolean(EvvezoPSWrapper.App.CharIDToTypeID("MkVs"), _visible);
-            EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.CharIDToTypeID("slct"), AD, 3);
+            EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.CharIDToTypeID("slct"), AD, (int)EPsDialogModes.psDisplayNoDialogs);
         }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace UILibrary
             actionDescriptor.PutPath((int)EvvezoPSWrapper.App.StringIDToTypeID("null"), (string)_path);
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("open"), actionDescriptor, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("open"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (Exception e)

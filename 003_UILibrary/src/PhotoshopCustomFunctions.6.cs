@@ -19,7 +19,7 @@ namespace UILibrary
             try
             {
                 // A failed delete raises COMException and is reported as false rather than thrown.
-                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("delete"), idList, 3);
+                EvvezoPSWrapper.App.ExecuteAction((int)EvvezoPSWrapper.App.StringIDToTypeID("delete"), idList, (int)EPsDialogModes.psDisplayNoDialogs);
                 return (true);
             }
             catch (System.Runtime.InteropServices.COMException)

@@ -42,7 +42,7 @@ namespace UILibrary
                 {
                     // A COMException from the editor is swallowed, so a failed make still reaches
                     // the return below.
-                    EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.StringIDToTypeID("make"), description, 3);
+                    EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.StringIDToTypeID("make"), description, (int)EPsDialogModes.psDisplayNoDialogs);
                 }catch(System.Runtime.InteropServices.COMException)
                 {
                 }

@@ -38,7 +38,7 @@ namespace UILibrary
             desc2.PutObject(EvvezoPSWrapper.App.StringIDToTypeID("using"), EvvezoPSWrapper.App.StringIDToTypeID("adjustmentLayer"), desc3);
             try
             {
-                EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.StringIDToTypeID("make"), desc2, 3);
+                EvvezoPSWrapper.App.ExecuteAction(EvvezoPSWrapper.App.StringIDToTypeID("make"), desc2, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (COMException)
             {

@@ -127,7 +127,7 @@ namespace NDO.AmbientOcclusion
 
             try
             {
-                App.ExecuteAction((int)App.StringIDToTypeID("set"), actionDescriptor, 3);
+                App.ExecuteAction((int)App.StringIDToTypeID("set"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 return true;
             }
             catch (System.Runtime.InteropServices.COMException)

@@ -1,3 +1,4 @@
+using UILibrary;
 using System;
 using System.Windows;
 
@@ -28,7 +29,7 @@ namespace NDO.AmbientOcclusion
                     App.ActiveDocument.ActiveLayer = m_AOLayerSet.Layers[i];
 
                     //Change scale. For some reason Adobe have hidden this function, but it still works.
-                    App.ExecuteAction((int)App.StringIDToTypeID("scaleEffectsEvent"), actionDescriptor, 3);
+                    App.ExecuteAction((int)App.StringIDToTypeID("scaleEffectsEvent"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
                 }
 
                 App.ActiveDocument.ActiveLayer = m_AOLayerSet;

@@ -81,7 +81,7 @@ namespace NDO.Normal
             {
                 // Only COMException is swallowed, so a rejected set leaves the current contour
                 // setting unchanged. Other exceptions propagate.
-                App.ExecuteAction(App.StringIDToTypeID("set"), actionDescriptor, 3);
+                App.ExecuteAction(App.StringIDToTypeID("set"), actionDescriptor, (int)EPsDialogModes.psDisplayNoDialogs);
             }
             catch (System.Runtime.InteropServices.COMException e)
             { }
