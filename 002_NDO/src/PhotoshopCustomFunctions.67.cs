@@ -1,9 +1,0 @@
-namespace NDO
-{
-    using NDO.Rendering;
-    using System.Windows.Controls;
-
-    public partial class PhotoshopCustomFunctions
-    {
-    }
-}
