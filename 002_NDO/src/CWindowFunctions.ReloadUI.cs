@@ -35,7 +35,7 @@ namespace NDO
       try
       {
        dynamic tLayerObject = tDoc.activeLayer;
-       if(tLayerObject.LayerType == 2)
+       if(tLayerObject.LayerType == (int)EPsLayerType.psLayerSet)
        {
         if(tLayerObject.LayerSets.Count > 0)
         {
@@ -75,7 +75,7 @@ namespace NDO
         // For a non-group layer, the digit comes from its parent group, so each case climbs one
         // Parent more than the matching case above; for example, '0' passes tParentObject.Parent.
         dynamic tParentObject = tLayerObject.Parent;
-        if(tParentObject.LayerType == 2)
+        if(tParentObject.LayerType == (int)EPsLayerType.psLayerSet)
         {
          char tID = tParentObject.Name[0];
          switch(tID)

@@ -161,7 +161,7 @@ namespace NDO
                 }
                 else if (m_RootType == ERootType.DiffuseNonPureColor)
                 {
-                    if ((int)EvvezoPSWrapper.App.ActiveDocument.ActiveLayer.Kind == 3)
+                    if ((int)EvvezoPSWrapper.App.ActiveDocument.ActiveLayer.Kind == (int)EPsLayerKind.psSolidFillLayer)
                     {
                         bool isScatterDecal;
                         try
@@ -170,7 +170,7 @@ namespace NDO
                             // collection. With no paths the lookup throws, and that counts as not
                             // a scatter decal.
                             int pathCount = EvvezoPSWrapper.App.ActiveDocument.PathItems.Count;
-                            isScatterDecal = (int)EvvezoPSWrapper.App.ActiveDocument.PathItems[pathCount].Kind == 4;
+                            isScatterDecal = (int)EvvezoPSWrapper.App.ActiveDocument.PathItems[pathCount].Kind == (int)EPsPathKind.psVectorMask;
                         }
                         catch (COMException) { isScatterDecal = false; }
                         catch (ArgumentException) { isScatterDecal = false; }

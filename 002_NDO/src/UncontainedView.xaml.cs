@@ -244,7 +244,7 @@ namespace NDO
 
                 // Convert underlying layer
                 dynamic underLayer = doc.ActiveLayer;
-                if ((int)underLayer.LayerType == 1)
+                if ((int)underLayer.LayerType == (int)EPsLayerType.psArtLayer)
                 {
                     if (underLayer.IsBackgroundLayer && type != ERootType.Selection && type != ERootType.PathOpen && type != ERootType.PathClosed)
                     {

@@ -97,7 +97,7 @@ namespace NDO.Normal
             try
             {
                 //check if active layer is a normal function itself
-                if ((int)_activeLayer.LayerType == 2 &&
+                if ((int)_activeLayer.LayerType == (int)EPsLayerType.psLayerSet &&
                     (_activeLayer.Name == "NORMAL" || _activeLayer.Name == "OCCLUSION"))
                 {
                     _result = true;
@@ -105,7 +105,7 @@ namespace NDO.Normal
                 else
                 {
                     //check if active layer is child of any normal function
-                    if ((int)_activeLayer.Parent.LayerType == 2 &&
+                    if ((int)_activeLayer.Parent.LayerType == (int)EPsLayerType.psLayerSet &&
                         (_activeLayer.Parent.Name == "NORMAL" || _activeLayer.Parent.Name == "OCCLUSION"))
                     {
                         _result = true;
@@ -114,21 +114,21 @@ namespace NDO.Normal
                     {
                         // Only four ancestor levels are checked, so a matching group higher up is
                         // not found.
-                        if ((int)_activeLayer.Parent.Parent.LayerType == 2 &&
+                        if ((int)_activeLayer.Parent.Parent.LayerType == (int)EPsLayerType.psLayerSet &&
                             (_activeLayer.Parent.Parent.Name == "NORMAL" || _activeLayer.Parent.Parent.Name == "OCCLUSION"))
                         {
                             _result = true;
                         }
                         else
                         {
-                            if ((int)_activeLayer.Parent.Parent.Parent.LayerType == 2 &&
+                            if ((int)_activeLayer.Parent.Parent.Parent.LayerType == (int)EPsLayerType.psLayerSet &&
                                 (_activeLayer.Parent.Parent.Parent.Name == "NORMAL" || _activeLayer.Parent.Parent.Parent.Name == "OCCLUSION"))
                             {
                                 _result = true;
                             }
                             else
                             {
-                                if ((int)_activeLayer.Parent.Parent.Parent.Parent.LayerType == 2 &&
+                                if ((int)_activeLayer.Parent.Parent.Parent.Parent.LayerType == (int)EPsLayerType.psLayerSet &&
                                     (_activeLayer.Parent.Parent.Parent.Parent.Name == "NORMAL" || _activeLayer.Parent.Parent.Parent.Parent.Name == "OCCLUSION"))
                                 {
                                     _result = true;

@@ -392,7 +392,7 @@ namespace NDO.Normal
             {
                 case UILibrary.ERootType.Selection:
 
-                    if (activeLayer.LayerType == 2) PhotoshopCustomFunctions.AddLayer();
+                    if (activeLayer.LayerType == (int)EPsLayerType.psLayerSet) PhotoshopCustomFunctions.AddLayer();
                     else if (activeLayer.IsBackgroundLayer)
                     {
                         // The new layer becomes active, so the fill goes onto it while the

@@ -36,7 +36,7 @@ namespace NDO.Normal
                 dynamic layer = App.ActiveDocument.ActiveLayer;
                 // A background layer is made a normal layer first so it can be moved into the
                 // group.
-                if ((int)layer.LayerType == 1 && layer.IsBackgroundLayer == true)
+                if ((int)layer.LayerType == (int)EPsLayerType.psArtLayer && layer.IsBackgroundLayer == true)
                     layer.IsBackgroundLayer = false;
                 PhotoshopCustomFunctions.GroupSelected(m_Name);
                 // The group stays at zero opacity until Show restores it.
