@@ -284,19 +284,19 @@ function GroupSelectedExtra(name, opacity, blendmode)
 					// are passed as their numeric values. 'Linear' and the three true flags mirror
 					// the fixed values in SetNormalProperties.
 					string directionalBevelParameters = "'Normal'," +
-						double.Parse((string)elem.Element("Scale"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + "," +
-						double.Parse((string)elem.Element("Contrast"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + "," +
+						PresetNumber(elem, "Scale") + "," +
+						PresetNumber(elem, "Contrast") + "," +
 						(int)(EShape)Enum.Parse(typeof(EShape), (string)elem.Element("Shape"), true) + "," +
 						(int)(EBevel)Enum.Parse(typeof(EBevel), (string)elem.Element("Bevel"), true) + "," +
-						double.Parse((string)elem.Element("Depth"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + "," +
-						double.Parse((string)elem.Element("Size"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + "," +
+						PresetNumber(elem, "Depth") + "," +
+						PresetNumber(elem, "Size") + "," +
 						(int)(ESlant)Enum.Parse(typeof(ESlant), (string)elem.Element("Slant"), true) + ",'Linear',true," +
-						double.Parse((string)elem.Element("Softness"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + ",true,'" +
+						PresetNumber(elem, "Softness") + ",true,'" +
 						EscapePresetJSString((string)elem.Element("Curve")) + "'," +
-						double.Parse((string)elem.Element("AntiAlias"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + "," +
-						double.Parse((string)elem.Element("Falloff"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + ",true," +
-						double.Parse((string)elem.Element("PlaneFill"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + "," +
-						double.Parse((string)elem.Element("ZFactor"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
+						PresetNumber(elem, "AntiAlias") + "," +
+						PresetNumber(elem, "Falloff") + ",true," +
+						PresetNumber(elem, "PlaneFill") + "," +
+						PresetNumber(elem, "ZFactor");
 
 					// The order matters here. The base root is copied to the top of presetGroup
 					// and renamed by swapping the GUID. Next the entry's front layer is added with
@@ -324,7 +324,7 @@ function GroupSelectedExtra(name, opacity, blendmode)
 
                         ApplyMerged();
                         SelectContinuous(newRootLayerName);
-                        GroupSelectedExtra('" + EscapePresetJSString((string)elem.Element("Name")) + "', " + double.Parse((string)elem.Element("Opacity"), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture) + ", '" + PhotoshopCustomFunctions.BlendModeEnumToStringID((EPsBlendMode)Enum.Parse(typeof(EPsBlendMode), (string)elem.Element("Blend"), true)) + @"');
+                        GroupSelectedExtra('" + EscapePresetJSString((string)elem.Element("Name")) + "', " + PresetNumber(elem, "Opacity") + ", '" + PhotoshopCustomFunctions.BlendModeEnumToStringID((EPsBlendMode)Enum.Parse(typeof(EPsBlendMode), (string)elem.Element("Blend"), true)) + @"');
                     ";
 				}
 				// The base normal is removed only after the loop, because every entry copies
@@ -375,6 +375,13 @@ function GroupSelectedExtra(name, opacity, blendmode)
 					sb.Append("\\\\u").Append(((int)c).ToString("x4"));
 			}
 			return sb.ToString();
+		}
+
+		// Reads a preset number and writes it with a '.' decimal point, whatever the locale, so it
+		// stays one script argument.
+		private static string PresetNumber(XElement _elem, string _name)
+		{
+			return double.Parse((string)_elem.Element(_name), CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
