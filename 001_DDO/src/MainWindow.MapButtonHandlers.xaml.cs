@@ -93,7 +93,8 @@ namespace DDO
                     // For "Rock[Normal].psd" this yields "Normal". Without "[" the whole name is
                     // kept; without "]" everything after "[" is kept.
                     handler.mapName = handler.mapName.Substring(handler.mapName.LastIndexOf("[") + 1);
-                    handler.mapName = handler.mapName.Substring(0, handler.mapName.LastIndexOf("]") >= 0 ? handler.mapName.LastIndexOf("]") : handler.mapName.Length);
+                    int closingBracket = handler.mapName.LastIndexOf("]");
+                    handler.mapName = handler.mapName.Substring(0, closingBracket >= 0 ? closingBracket : handler.mapName.Length);
                     RadioButton mapButton = ry.parent.sa.window.CreateMapRadioButton(handler.mapName);
                     if (Path.GetFileName(ry.file) == ry.parent.sa.documentName)
                     {

@@ -733,7 +733,8 @@ namespace DDO
                     // extension: "Rock [Normal].psd" gives "Normal".
                     String selectedMapTypeName = Path.GetFileNameWithoutExtension(documentName);
                     selectedMapTypeName = selectedMapTypeName.Substring(selectedMapTypeName.LastIndexOf("[") + 1);
-                    selectedMapTypeName = selectedMapTypeName.Substring(0, selectedMapTypeName.LastIndexOf("]") >= 0 ? selectedMapTypeName.LastIndexOf("]") : selectedMapTypeName.Length);
+                    int closingBracket = selectedMapTypeName.LastIndexOf("]");
+                    selectedMapTypeName = selectedMapTypeName.Substring(0, closingBracket >= 0 ? closingBracket : selectedMapTypeName.Length);
 
                     MapComponents.Dispatcher.Invoke((Action)delegate {
                         foreach (RadioButton setChild in MapComponents.Children)
