@@ -156,7 +156,6 @@ namespace DDO
                                 isMaterialIDs = tr.ReadLine() == "true";
                                 zoomToSelectedIDs = tr.ReadLine() == "true";
                                 variationSearch = tr.ReadLine() == "true";
-                                tr.Close();
                                 }
                                 
                                 //if material id pipeline, then we look up the material of the currently selected color

@@ -124,7 +124,6 @@ namespace DDO
                             using (StreamWriter writer = new StreamWriter(folderPath))
                             {
                                 writer.Write(importantData.OuterXml);
-                                writer.Close();
                             }
                         }
                     }                    
