@@ -29,10 +29,10 @@ namespace NDO
             (int)App.StringIDToTypeID("composite"));
             strokeDesc.PutReference((int)App.StringIDToTypeID("channel"), channel);
 
-            // List entries keep insertion order, so _inputWhite is first and _inputBlack second.
+            // List entries keep insertion order, and the input list reads black point first, then white.
             dynamic toAdd = EvvezoPSWrapper.GetActionList();
-            toAdd.PutInteger(_inputWhite);
             toAdd.PutInteger(_inputBlack);
+            toAdd.PutInteger(_inputWhite);
 
             strokeDesc.PutList((int)App.StringIDToTypeID("input"), toAdd);
             adjustment.PutObject((int)App.StringIDToTypeID("levelsAdjustment"), strokeDesc);
