@@ -467,6 +467,17 @@ namespace NDO.Normal
 	                            residue.remove();	
                             }
 
+                            function duplicateLayerToNewDocument() {
+                                var dsc1 = new ActionDescriptor();
+                                var ref1 = new ActionReference();
+                                ref1.putClass( stringIDToTypeID( 'document' ) );
+                                dsc1.putReference( stringIDToTypeID( 'null' ), ref1 );
+                                var ref2 = new ActionReference();
+                                ref2.putEnumerated( stringIDToTypeID( 'layer' ), stringIDToTypeID( 'ordinal' ), stringIDToTypeID( 'targetEnum' ) );
+                                dsc1.putReference( stringIDToTypeID( 'using' ), ref2 );
+                                executeAction( stringIDToTypeID( 'make' ), dsc1, DialogModes.NO );
+                            }
+
                             function tileLayer(radius) {
                                 duplicateLayerToNewDocument();
                                 var aD = activeDocument;
