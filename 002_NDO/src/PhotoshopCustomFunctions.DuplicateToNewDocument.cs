@@ -27,9 +27,10 @@ namespace NDO
             }
             catch (System.Runtime.InteropServices.COMException)
             {
+                return null;
             }
-            // After a COMException nothing was duplicated, so this returns whichever document is
-            // already active.
+            // After a COMException nothing was duplicated and null is returned above, so the
+            // active document here is always the copy.
             return App.ActiveDocument;
 
         }
