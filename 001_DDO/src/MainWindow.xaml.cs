@@ -242,13 +242,19 @@ namespace DDO
 
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                // A failed batch says so and closes, as a finished one does.
+                if (System.Environment.GetCommandLineArgs().Contains("-inputpaths"))
+                {
+                    System.Windows.MessageBox.Show("Batching failed: " + e.Message);
+                    Close();
+                    return;
+                }
             }
 
-            // Reached after the batch checks; any exception from them is swallowed and startup
-            // carries on from here.
+            // Reached after the batch checks; any exception from them outside a batch is
+            // swallowed and startup carries on from here.
             InitializeComponent();
 
             SourceInitialized += InitializeWindowSource;
